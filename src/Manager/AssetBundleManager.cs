@@ -1,5 +1,4 @@
 using BasicScript;
-using Game.Core.Config;
 using Game.Core.Loader;
 using System.Collections;
 using System.Collections.Generic;

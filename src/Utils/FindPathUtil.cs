@@ -1,9 +1,5 @@
 using UnityEngine;
-using Game.Main.Model.Obstacle;
 using Game.Core;
-using Game.Main.Model.Board.Piece;
-using Game.Main.Model.Board.Area;
-using Game.Main.Model.Special;
 
 namespace Game.Utils
 {

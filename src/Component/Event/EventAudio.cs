@@ -3,8 +3,6 @@ using UnityEngine;
 using BasicScript.Event;
 
 using Game.Core;
-using Game.Well;
-using Game.Utility;
 using Game.Manager;
 using Game.Const;
 

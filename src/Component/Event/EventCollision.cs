@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using BasicScript.Event;
-using Game.Main.Archive;
 using Game.Component.Item;
 
 namespace Game.Component.Event

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using BasicScript.Event;
 using Game.Core;
-using Game.Utility;
 using Game.Const;
 using Game.Main.Model.Scene;
 

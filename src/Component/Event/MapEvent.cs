@@ -1,6 +1,5 @@
 using UnityEngine;
 using BasicScript.Event;
-using Game.Well;
 using Game.Core;
 
 namespace Game.Component.Event

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using Spine;
 
-using Game.Component.Widget;
-using BasicScript.Item;
 using Game.Component.Event;
 using Game.Core;
 using Game.Const;

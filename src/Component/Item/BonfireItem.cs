@@ -1,12 +1,8 @@
 using BasicScript.Component;
 using Game.Core;
-using Game.Common;
 using Game.Const;
-using Game.Data;
 using Game.Main.Model.Scene;
-using Game.Main.View.Component;
 using Game.Manager;
-using Game.Sequence.Task;
 using UnityEngine;
 
 namespace Game.Component.Item

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Game.Const;
 using Game.Core;
-using Game.Data;
 using Game.Main.Model.Scene;
-using Game.Main.View.Component;
 using Game.Manager;
 
 namespace Game.Component.Item

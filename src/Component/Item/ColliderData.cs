@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Main.View.Component;
 
 namespace Game.Component.Item
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Game.Core;
 using Game.Const;
 using Game.Main.Model.Scene;
-using Game.Main.View.Component;
 using Game.Manager;
 
 namespace Game.Component.Item

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Spine.Unity;
 using Game.Main.Model.Scene;
-using Game.Main.View.Component;
 
 namespace Game.Component.Item
 {

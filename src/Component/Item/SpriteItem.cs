@@ -1,8 +1,6 @@
 using BasicScript.Component;
 using UnityEngine;
-using Game.Common;
 using Game.Main.Model.Scene;
-using Game.Main.View.Component;
 
 namespace Game.Component.Item
 {

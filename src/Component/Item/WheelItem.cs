@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game.Main.Model.Scene;
 using Game.Main.View.Scene;
-using Game.Main.Control.Scene;
 using Game.Core;
 using Game.Const;
 

@@ -1517,7 +1517,7 @@ namespace Game.Main.Controller
         /// <summary>
         /// 是否打开验证状态界面
         /// </summary>
-        public void OCValidationView(bool val, int type)
+        public void OCValidationView(bool val = false, int type = 0)
         {
             if (val)
             {

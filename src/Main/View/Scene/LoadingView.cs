@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Game.Core;
 using Game.Manager;
-using Game.Repository;
 using Game.Main.Controller;
 namespace Game.Main.View.Scene
 {
@@ -55,7 +54,7 @@ namespace Game.Main.View.Scene
 		/// When val is true the view restarts from alpha 0 and MainLoop raises it by speed per
 		/// second; when false it snaps to fully visible.
 		/// </summary>
-		public void IsAppear(bool val, float speed)
+		public void IsAppear(bool val, float speed = 2f)
 		{
 			isAppear = val;
 			if(isAppear)

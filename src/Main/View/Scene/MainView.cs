@@ -5,7 +5,6 @@ using Game.Core;
 using Game.Core.Loader;
 using Game.Manager;
 using Game.Main.Controller;
-using Game.Repository;
 namespace Game.Main.View.Scene
 {
 	/// <summary>
