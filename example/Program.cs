@@ -13,7 +13,6 @@
 // PATH is a hierarchy path such as Canvas/UILayer/MainView/BtnStart.
 // Options: --platform NAME (ClientConfig.PLATFORM, default WINDOWS), --data DIR (PlayerPrefs), --scene game|editor.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -148,7 +147,7 @@ namespace Example
         public static GameObject Find(string path)
         {
             string[] names = path.Split('/');
-            foreach (GameObject root in Roots())
+            foreach (GameObject root in Engine.Roots)
             {
                 if (root.name != names[0])
                     continue;
@@ -159,18 +158,6 @@ namespace Example
                     return t.gameObject;
             }
             return null;
-        }
-
-        /// <summary>
-        /// Live objects without a parent.
-        /// </summary>
-        private static List<GameObject> Roots()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in Engine.AllObjects)
-                if (go.transform.parent == null)
-                    roots.Add(go);
-            return roots;
         }
 
         /// <summary>
@@ -189,9 +176,9 @@ namespace Example
             }
             else
             {
-                foreach (GameObject root in Roots())
+                foreach (GameObject root in Engine.Roots)
                     Dump(root.transform, "");
-                foreach (string label in GUI.labels)
+                foreach (string label in Engine.GuiLabels)
                     Console.WriteLine("GUI \"" + label + "\"");
             }
         }
@@ -221,8 +208,7 @@ namespace Example
             Light light = go.GetComponent<Light>();
             if (light != null)
                 sb.Append(" light=").Append(F(light.intensity));
-            AudioSource audio = go.GetComponent<AudioSource>();
-            if (audio != null)
+            foreach (AudioSource audio in go.GetComponents<AudioSource>())
                 sb.Append(" audio=").Append(audio.clip == null ? "-" : audio.clip.name).Append(audio.isPlaying ? " playing" : " stopped");
             Camera camera = go.GetComponent<Camera>();
             if (camera != null)

@@ -47,12 +47,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) { }
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject go in Engine.AllObjects)
-                if (go.activeInHierarchy) foreach (Component c in go.comps) if (c is T t) return t;
-            return null;
-        }
     }
 
     /// <summary>A scene object holding components; the first component is its Transform.</summary>
@@ -117,11 +111,6 @@ namespace UnityEngine
             foreach (GameObject g in Engine.AllObjects) if (g.name == name && g.activeInHierarchy) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject g in Engine.AllObjects) if (g.tag == tag && g.activeInHierarchy) return g;
-            return null;
-        }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         /// <summary>Adds a component; Awake and OnEnable run at once when the object is active in the scene.</summary>
@@ -148,11 +137,6 @@ namespace UnityEngine
             foreach (Component c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in comps) if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
-        }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (Component c in comps) if (c is T t && !c.destroyed) l.Add(t); return l.ToArray(); }
         public Component[] GetComponents(Type type) { var l = new List<Component>(); foreach (Component c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) l.Add(c); return l.ToArray(); }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -176,8 +160,6 @@ namespace UnityEngine
             for (Transform t = tr; t != null; t = t.parentTr) { T c = t.go.GetComponent<T>(); if (c != null && !(c is Object o && o.destroyed)) return c; }
             return default;
         }
-        public void SendMessage(string methodName) => Engine.Send(this, methodName, null);
-        public void SendMessage(string methodName, object value) => Engine.Send(this, methodName, value);
     }
 
     /// <summary>Something attached to a GameObject.</summary>
@@ -198,8 +180,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName) => Engine.Send(go, methodName, null);
-        public void SendMessage(string methodName, object value) => Engine.Send(go, methodName, value);
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -235,14 +215,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.root == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-        /// <summary>Calls the named method after t seconds.</summary>
-        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.FindMethod(GetType(), methodName)?.Invoke(this, null);
-        }
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>Base of yield instructions.</summary>
