@@ -116,7 +116,7 @@ namespace Example
         /// "X Y" as a screen point, or the screen point of the object at a path: through the canvas camera
         /// for objects under Canvas, else through the main camera.
         /// </summary>
-        private static bool ScreenPoint(string arg, out Vector2 point)
+        public static bool ScreenPoint(string arg, out Vector2 point)
         {
             point = Vector2.zero;
             string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
