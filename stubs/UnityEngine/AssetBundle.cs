@@ -177,11 +177,13 @@ namespace UnityEngine
             if (n.TryGetProperty("components", out JsonElement ce))
                 foreach (JsonElement c in ce.EnumerateArray())
                 {
-                    string tn = c.GetProperty("type").GetString();
+                    // "component" may name the class instead of "type", so a field named type can be set.
+                    string key = c.TryGetProperty("component", out JsonElement _) ? "component" : "type";
+                    string tn = c.GetProperty(key).GetString();
                     Type type = FindType(tn);
                     if (type == null || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("Prefab " + root.name + ": unknown component type " + tn); continue; }
                     Component comp = g.AddComponent(type);
-                    late.Add(() => { foreach (JsonProperty p in c.EnumerateObject()) if (p.Name != "type") SetMember(comp, p.Name, p.Value, this, bundle); });
+                    late.Add(() => { foreach (JsonProperty p in c.EnumerateObject()) if (p.Name != key) SetMember(comp, p.Name, p.Value, this, bundle); });
                 }
             if (n.TryGetProperty("children", out JsonElement ch))
                 foreach (JsonElement c in ch.EnumerateArray()) Node(c, t);

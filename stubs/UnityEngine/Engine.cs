@@ -113,7 +113,7 @@ namespace UnityEngine
                 if (c is Behaviour b && !c.destroyed)
                 {
                     bool on = g.activeInHierarchy && b.enabled && c.awoken;
-                    if (on != b.wasOn) { b.wasOn = on; if (b is MonoBehaviour) Call(b, on ? "OnEnable" : "OnDisable"); }
+                    if (on != b.wasOn) { b.wasOn = on; if (b is MonoBehaviour) Call(b, on ? "OnEnable" : "OnDisable"); else if (!on && b is Collider2D col) Physics2D.ColliderDisabled(col); }
                 }
                 if (!g.activeInHierarchy && c is MonoBehaviour mb) StopCoroutines(mb, x => true);
             }

@@ -9,7 +9,9 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         static int lastId;
-        internal readonly int pairId = ++lastId;
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Collider2D, object> ids = new System.Runtime.CompilerServices.ConditionalWeakTable<Collider2D, object>();
+        /// <summary>A number of this collider's own, taken on first use (Instantiate's field copy does not carry it).</summary>
+        internal int pairId => (int)ids.GetValue(this, c => ++lastId);
 
         public bool isTrigger;
         public Vector2 offset;

@@ -33,12 +33,10 @@ namespace Game.Component.Event
         public override MapEventType eventType {
             get { return MapEventType.CLR_CAMERA; }
         }
-        /// <summary>
-        /// Awake does not call base.Awake, so eventId is never parsed from the object name and the
-        /// event_end it fires carries whatever eventId already holds.
-        /// </summary>
         protected override void Awake()
         {
+            base.Awake();
+
             var config = GetComponent<EventClrCameraConfig>();
             base.ParseConfigData(config);
 

@@ -671,6 +671,7 @@ namespace Game.Component.Item
                 {
                     tempCollData = new ColliderData(collision, collision.gameObject.GetComponent<BaseItem>());
                     this.itemColls.Add(tempCollData);
+                    Scene.Instance.GetMap().CheckCollision(this.itemIndex, tempCollData.item.itemIndex);
                     if (this.data.dragEvts != null)
                     {
                         this.CheckDragEvt(tempCollData.item);

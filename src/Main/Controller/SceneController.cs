@@ -1187,9 +1187,10 @@ namespace Game.Main.Controller
             if (scene != null)
             {
                 // Payload layout: [0] item id, [1] a third CreateItem argument, [2] a Vector3
-                // position, which is cut down to 2D.
+                // position, which is cut down to 2D, [3] the map event that asked, which ends here.
                 object[] proj = (object[])evt.Parameters;
                 scene.CreateItem((int)proj[0], (Vector2)((Vector3)proj[2]), (int)proj[1]);
+                scene.GetMap().EndEvent((int)proj[3]);
             }
         }
 

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using UnityEngine;
+using BasicScript.Event;
+using Game.Component.Event;
+using Game.Component.Item;
 using Game.Core;
 using Game.Core.Loader;
 using Game.Manager;
@@ -44,6 +48,10 @@ namespace Game.Main.View.Scene
 		private MapEffect[] firefly1s;
 		private MapEffect[] firefly2s;
 		private MapEffect[] snow1s;
+		/// <summary>
+		/// The map events placed in the map, by the id after the first dot of their names.
+		/// </summary>
+		public Dictionary<int, MapEvent> mapEvents = new Dictionary<int, MapEvent>();
 		public Map()
 		{
 		}
@@ -90,11 +98,100 @@ namespace Game.Main.View.Scene
 			midLayer5 = map.Find("MiddleLayer5");
 			midLayerBorder5 = sceneLayerBorder - midLayer5.Find("Border").position.x;
 			groundTrans = map.Find("Ground");
+			MapEvent[] evts = map.GetComponentsInChildren<MapEvent>(true);
+			for(int i = 0; i < evts.Length; i++)
+			{
+				mapEvents[evts[i].eventId] = evts[i];
+			}
+			GlobalEventSystem.Bind("game.active_evt", OnActiveEvt);
+			GlobalEventSystem.Bind("game.stop_evt", OnStopEvt);
 			InitEffects();
 			resLoader.Destroy();
 			Fire(new BaseEvent(LoadEvent.LOAD_COMPLETE));
 		}
 		
+		/// <summary>
+		/// Starts the events that are not passive; the scene calls it once it is built.
+		/// </summary>
+		public void StartEvents()
+		{
+			foreach(MapEvent evt in mapEvents.Values)
+			{
+				if(!evt.isPassiveEvent)
+				{
+					ActiveEvent(evt);
+				}
+			}
+		}
+
+		/// <summary>
+		/// An event that acts on a scene item takes that item by its itemIndex as it starts.
+		/// </summary>
+		private void ActiveEvent(MapEvent evt)
+		{
+			if(evt is EventClrItem)
+			{
+				((EventClrItem)evt).item = Scene.Instance.GetItem(((EventClrItem)evt).itemIndex);
+			}
+			else if(evt is EventMove)
+			{
+				BaseItem item = Scene.Instance.GetItem(((EventMove)evt).itemIndex);
+				((EventMove)evt).item = item == null ? null : item.transform;
+			}
+			evt.Active();
+		}
+
+		private void OnActiveEvt(BaseEvent evt)
+		{
+			int[] ids = (int[])evt.Parameters;
+			for(int i = 0; i < ids.Length; i++)
+			{
+				if(mapEvents.ContainsKey(ids[i]))
+				{
+					ActiveEvent(mapEvents[ids[i]]);
+				}
+			}
+		}
+
+		private void OnStopEvt(BaseEvent evt)
+		{
+			int[] ids = (int[])evt.Parameters;
+			for(int i = 0; i < ids.Length; i++)
+			{
+				if(mapEvents.ContainsKey(ids[i]))
+				{
+					mapEvents[ids[i]].SetState(EventState.WAIT);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Ends an event by id; a CREATE item event ends here once its item is created.
+		/// </summary>
+		public void EndEvent(int eventId)
+		{
+			if(mapEvents.ContainsKey(eventId))
+			{
+				mapEvents[eventId].End();
+			}
+		}
+
+		/// <summary>
+		/// Ends the collision events waiting for these two items to touch.
+		/// </summary>
+		public void CheckCollision(int itemIndex, int collItemIndex)
+		{
+			foreach(MapEvent evt in mapEvents.Values)
+			{
+				EventCollision coll = evt as EventCollision;
+				if(coll != null && coll.GetState() == EventState.PLAYING
+					&& (coll.itemIndex == itemIndex && coll.collItemIndex == collItemIndex || coll.itemIndex == collItemIndex && coll.collItemIndex == itemIndex))
+				{
+					coll.OnCollision();
+				}
+			}
+		}
+
 		private void InitEffects()
 		{
 			Transform t = sceneLayer.Find("Effect/1");
@@ -244,6 +341,9 @@ namespace Game.Main.View.Scene
 			firefly1s = null;
 			firefly2s = null;
 			snow1s = null;
+			GlobalEventSystem.UnBind("game.active_evt", OnActiveEvt);
+			GlobalEventSystem.UnBind("game.stop_evt", OnStopEvt);
+			mapEvents.Clear();
 			if(map != null)
 			{
 				GameObject.DestroyImmediate(map.gameObject);

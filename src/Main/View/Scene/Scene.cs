@@ -474,6 +474,7 @@ namespace Game.Main.View.Scene
             preLoadRess.Add(PathConst.EFFECT + "efc_smoke_2");
             preLoadRess.Add(PathConst.EFFECT + "efc_smoke_3");
             preLoadRess.Add(PathConst.EFFECT + "efc_rain");
+            preLoadRess.Add(PathConst.EFFECT + "efc_thunder");
             preLoadRess.Add(PathConst.EFFECT + "efc_blink_1");
             preLoadRess.Add(PathConst.EFFECT + "efc_blink_2");
             preLoadRess.Add(PathConst.EFFECT + "efc_blink_3");
@@ -517,6 +518,7 @@ namespace Game.Main.View.Scene
                 }
                 Singleton<AssetBundleManager>.Instance.ClearAssets(false);
                 clr.SceneInitComplete();
+                map.StartEvents();
             }
         }
 

@@ -155,9 +155,6 @@ namespace Game.Main.View.Scene
             }
             for (int i = 0; i < itemIndexs.Length; i++)
             {
-                // Slots 2 to 4 are skipped here. They keep whatever sprite and name the prefab
-                // gives them, and UpdateItems later parses those names as ids.
-                if (i >= 2 && i <= 4) continue;
                 int dataIndex = itemIndexs[i];
                 if (dataIndex >= 0 && dataIndex < model.origamiConfig.Length)
                 {
