@@ -14,8 +14,7 @@ namespace Game.Tests
             Items.Start();
             // Meat: follows with its grab offset and grows; released in the air it falls, bounces
             // and lands on the ground; the archive gets the landing place.
-            BaseItem meat = Items.Of(1003);
-            meat = Scene().GetItemById(1003).First(m => m.transform.position.y > 0);
+            BaseItem meat = Scene().GetItemById(1003).First(m => m.transform.position.y > 0);
             Vector2 a = Items.At(meat);
             World.Press(a);
             World.Move(a + new Vector2(60, 40), 12);
@@ -84,20 +83,19 @@ namespace Game.Tests
             Assert.Equal(1, Items.Count(1041));
             Assert.Equal(0, Items.Count(1004) + Items.Count(1005));
             // Destroy: the pond takes any type.
-            Items.DragTo(Items.Of(1042), Items.Of(1040).transform.position + new Vector3(0, 0.2f, 0));
-            Assert.Equal(0, Items.Count(1042));
-            // Place by id: the shelf takes the mushroom, not the meat (which falls past it).
+            Items.DragTo(Items.Of(1007), Items.Of(1040).transform.position + new Vector3(0, 0.2f, 0));
+            Assert.Equal(0, Items.Count(1007));
+            // Place by id: the shelf takes the mushroom.
             BaseItem shelf = Items.Of(1039), mush = Items.Of(1027);
-            System.Console.WriteLine("mush " + mush.transform.position + " cam " + Camera.main.transform.position + " " + string.Join(",", UnityEngine.Physics2D.RaycastAll(Camera.main.ScreenToWorldPoint(Items.At(mush)), Vector2.zero, 25f, 512).Select(h => h.collider.name)));
             Items.DragTo(mush, shelf.transform.position + new Vector3(0, 1.8f, 0));
-            Assert.True(shelf == mush.parentItem, mush.transform.position + " " + shelf.transform.position + " cam " + Camera.main.transform.position + " " + mush.archiveData.x);
+            Assert.Same(shelf, mush.parentItem);
             // Place by type: the bonfire platform takes meat (type 20).
             BaseItem fire = Items.Of(1026);
             BaseItem meat = Scene().GetItemById(1003).First(m => m.transform.position.y > 0);
             Items.DragTo(meat, fire.transform.position + new Vector3(0, 1.2f, 0));
             Assert.Same(fire, meat.parentItem);
             Assert.Equal(-2.45f, meat.transform.position.y, 2);
-            // Eat before place: the other meat dropped on the cat's eat area is eaten.
+            // Eat: the other meat dropped on the cat's eat area is eaten.
             BaseItem cat = Items.Of(1001);
             Items.DragTo(Scene().GetItemById(1003).First(m => m != meat), cat.transform.Find("Model/EatArea").position + new Vector3(0, 0.1f, 0));
             Assert.Equal(1, Items.Count(1003));
