@@ -46,6 +46,7 @@ namespace Game.Tests
             Assert.Null(Scene.Instance.GetItem(3));
             Assert.Equal(new Vector2(1.5f, 1.5f), (Vector2)goal.localScale);
             Assert.Equal(15f, goal.eulerAngles.z, 2);
+            Assert.Equal(new Color32(255, 128, 128, 255), Scene.Instance.GetItem(17).GetColor());  // the lamp, a sprite item
             Assert.False(Singleton<UIManager>.Instance.blackMask.gameObject.activeSelf);
             Assert.All(map.mapEvents.Values, e => Assert.Equal(EventState.WAIT, e.GetState()));
             Assert.Empty(Engine.Exceptions);

@@ -760,6 +760,7 @@ namespace Game.Component.Item
         }
         public virtual void SetColor(Color val)
         {
+            SetColor((Color32)val);
         }
         public virtual void SetScale(Vector3 val)
         {
