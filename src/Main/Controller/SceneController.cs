@@ -210,7 +210,7 @@ namespace Game.Main.Controller
         /// </summary>
         private void OnInitSceneLoadingViewOpen(BaseEvent evt)
         {
-            loadingView.UnBind(ViewEvent.VIEW_OPEN, OnInitSceneLoadingViewOpen);
+            loadingView.UnBind("game.loading_view_appear", OnInitSceneLoadingViewOpen);
             Singleton<AudioManager>.Instance.Clear();
             OCMainView(false);
             //创建场景
