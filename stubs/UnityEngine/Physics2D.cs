@@ -1,5 +1,5 @@
 // Stand-in for Unity (UnityEngine 2-D physics): written for this project; not Unity's code.
-// Boxes are axis-aligned (offset and size times lossy scale, rotation ignored); no bodies move.
+// Boxes are offset and size times lossy scale; point tests follow the z rotation, overlaps ignore it; no bodies move.
 using System;
 using System.Collections.Generic;
 
@@ -48,6 +48,10 @@ namespace UnityEngine
         internal bool Contains(Vector2 p)
         {
             GetBox(out Vector2 min, out Vector2 max);
+            // A point is turned back by the object's z rotation about its pivot, so a turned box answers as in Unity.
+            Vector3 o = transform.position;
+            float a = -transform.eulerAngles.z * (float)Math.PI / 180f, dx = p.x - o.x, dy = p.y - o.y;
+            p = new Vector2(o.x + dx * (float)Math.Cos(a) - dy * (float)Math.Sin(a), o.y + dx * (float)Math.Sin(a) + dy * (float)Math.Cos(a));
             return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y;
         }
     }

@@ -11,7 +11,8 @@ namespace Game.Tests
         public void MapItemsRunTheirBehaviours()
         {
             Items.Start();
-            // Torch: lit at the lit bonfire, it sets the tree alight; tapping the flame puts it out.
+            // Torch: lit at the lit bonfire, it sets the tree alight. Its release puts the bonfire out (its
+            // click event); turned back upright, the lit torch relights it and goes out.
             BaseItem torch = Items.Of(1029), fire = Items.Of(1026), tree = Items.Of(1024);
             Vector3 home = torch.transform.position;
             World.Press(Items.At(torch, 0.5f));
@@ -21,8 +22,10 @@ namespace Game.Tests
             Assert.Contains(tree.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("efc_fire_1"));
             World.Move(World.Point(home + new Vector3(0.2f, 0.8f, 0)), 10);
             World.Release();
+            Assert.Equal(1, Items.Count(1025));
             World.Frames(120);
             Assert.False(TapTests.Lit(torch));
+            Assert.True(TapTests.Lit(Items.Of(1026)));
 
             // Ice: three taps crack it, the fourth breaks it into a fish.
             BaseItem ice = Items.Of(1038);
@@ -65,6 +68,138 @@ namespace Game.Tests
             Assert.Equal(0, Items.Count(1022));
             Assert.Equal(1, Items.Count(1001));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void BeeCloudStarsAndWoodRunOnTheirOwn()
+        {
+            Items.Start();
+            // Hive: a tap lets out a swarm of 5 to 8 bees that buzzes while in view, flies about and
+            // leaves after 10 to 14 s, taking its sound with it.
+            Items.Tap(Items.At(Items.Of(1018)));
+            BaseItem bee = Items.Of(1019);
+            Assert.InRange(bee.transform.childCount, 6, 9);
+            Assert.Equal(1f, Sound("sound_bee", true).volume);
+            Vector3 b0 = bee.transform.position;
+            // Wood: an eye closes and opens again within 10 s.
+            Transform eye = Items.Of(1007).transform.Find("Model/Eye1");
+            Assert.True(World.RunUntil(() => eye.localScale.y < 0.5f, 600));
+            Assert.True(World.RunUntil(() => eye.localScale.y == 1f, 30));
+            Assert.NotEqual(b0, bee.transform.position);
+            Assert.True(World.RunUntil(() => Items.Count(1019) == 0, 900));
+            Assert.Null(Sound("sound_bee", true));
+
+            // Cloud from the hill: a tap rains under it with its sound; a second tap ends cloud and sound.
+            Items.Tap(Items.At(Items.Of(1016)), 90);
+            BaseItem cloud = Items.Of(1017);
+            Assert.InRange(Items.At(cloud).y, 0f, 720f);
+            Items.Tap(Items.At(cloud), 70);
+            Assert.True(cloud.transform.Find("Model/efc_rain").gameObject.activeSelf);
+            Assert.Equal(1f, Sound("sound_rain", true).volume);
+            Items.Tap(Items.At(cloud), 60);
+            Assert.Equal(0, Items.Count(1017));
+            Assert.Null(Sound("sound_rain", true));
+
+            // Stars: the moon brings out 18 big stars with 2 to 5 small ones each and fades them in; the
+            // sun hides them again.
+            Transform sky = Items.Of(1012).transform.Find("Model");
+            BaseItem sun = Items.Of(1010);
+            Assert.False(sky.gameObject.activeSelf);
+            Items.Tap(World.Point(sun.transform.Find("Model/Sun").position), 1);
+            Assert.True(sky.gameObject.activeSelf);
+            Assert.InRange(sky.childCount, 2 + 18 * 3, 2 + 18 * 6);
+            SpriteRenderer star = sky.GetChild(2).GetComponent<SpriteRenderer>();
+            Assert.True(star.color.a < 0.1f);
+            World.Frames(240);
+            Assert.Equal(1f, star.color.a, 2);
+            Items.Tap(World.Point(sun.transform.Find("Model/Moon").position), 240);
+            Assert.False(sky.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TreeHoleBugAndTheFullSetOfBonesPutBack()
+        {
+            Items.Start();
+            // Tree hole: a tap brings the hidden bug out with sound_bug; it grows, wiggles and hides again.
+            Transform bug = Items.Of(1033).transform.Find("Model/Bug");
+            Assert.False(bug.gameObject.activeSelf);
+            Items.Tap(Items.At(Items.Of(1033)), 10);
+            Assert.True(bug.gameObject.activeSelf && bug.localScale.x > 0.5f);
+            Assert.NotNull(Sound("sound_bug", true));
+            Assert.True(World.RunUntil(() => bug.localEulerAngles.z > 5f, 60));
+            Assert.True(World.RunUntil(() => !bug.gameObject.activeSelf, 120));
+
+            // Bones dropped by the broken rocks: one put back on its skeleton plays sound_bone_put_back; the
+            // full set back plays sound_bone_put_back_all and shows efc_blink_4.
+            BaseItem rock = Items.Of(1035);
+            for (int i = 0; i < 4; i++)
+                Items.Tap(Items.At(rock));
+            World.Frames(120);
+            var bones = Scene().GetItemById(1037);
+            var skeletons = Scene().GetItemById(1036);
+            Items.DragTo(bones[0], skeletons[0].transform.position + new Vector3(0, 0.3f, 0), 10);
+            Assert.Same(skeletons[0], bones[0].parentItem);
+            Assert.NotNull(Sound("sound_bone_put_back", true));
+            Assert.Null(GameObject.Find("efc_blink_4"));
+            Items.DragTo(bones[1], skeletons[1].transform.position + new Vector3(0, 0.3f, 0), 10);
+            Assert.Same(skeletons[1], bones[1].parentItem);
+            Assert.NotNull(Sound("sound_bone_put_back_all", true));
+            Assert.Equal(new Vector3(116f, 5.7f, 0f), GameObject.Find("efc_blink_4").transform.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void MeatRoastsTappedTorchGoesOutAndBurntTreeGrowsBack()
+        {
+            Items.Start();
+            // Meat on the lit bonfire darkens every 0.4 s down to (180, 120, 100), with smoke.
+            BaseItem meat = Scene().GetItemById(1003).First(m => m.transform.position.y > 0);
+            Items.DragTo(meat, Items.Of(1026).transform.position + new Vector3(0, 1.2f, 0), 60);
+            Assert.NotNull(GameObject.Find("efc_smoke_3"));
+            World.Frames(420);
+            Color32 c = ((SpriteItem)meat).sprite.color;
+            Assert.Equal((180, 120, 100), (c.r, c.g, c.b));
+
+            // A tap on the flame of the torch just put back puts it out (sound_fire_out, smoke), so it
+            // no longer relights the bonfire its release put out.
+            BaseItem torch = Items.Of(1029), tree = Items.Of(1024);
+            Vector3 home = torch.transform.position;
+            World.Press(Items.At(torch, 0.5f));
+            World.Move(World.Point(new Vector3(61.4f, -2.5f, 0)), 10);
+            World.Move(Items.At(tree, 1f), 10);
+            World.Move(World.Point(home + new Vector3(0.2f, 0.8f, 0)), 10);
+            World.Release();
+            Transform flame = torch.transform.Find("Model/FireEfc");
+            Items.Tap(World.Point(flame.position), 30);
+            Assert.False(Active(flame, "efc_fire_3"));
+            Assert.True(Active(flame, "efc_smoke_1"));
+            Assert.NotNull(Sound("sound_fire_out", false));
+            Assert.Equal(1, Items.Count(1025));
+
+            // The burning tree shows sprites 2 to 7, 6 s each, then smokes with 7 and 8, and grows back to 1.
+            SpriteRenderer sprite = ((SpriteItem)tree).sprite;
+            foreach (string s in new[] { "2", "3", "4", "5", "6", "7" })
+                Assert.True(World.RunUntil(() => sprite.sprite.name == s, 370), s);
+            Assert.True(World.RunUntil(() => Active(tree.transform, "efc_smoke_2"), 370));
+            Assert.False(Active(tree.transform, "efc_fire_1"));
+            Assert.True(World.RunUntil(() => sprite.sprite.name == "8", 370));
+            Assert.True(World.RunUntil(() => sprite.sprite.name == "1", 370));
+            Assert.False(Active(tree.transform, "efc_smoke_2"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>A sound source with that clip (playing, if asked), or null.</summary>
+        static AudioSource Sound(string name, bool playing)
+        {
+            return World.Find("AudioManager").GetComponents<AudioSource>()
+                .FirstOrDefault(a => a.clip != null && a.clip.name == name && (a.isPlaying || !playing));
+        }
+
+        static bool Active(Transform t, string child)
+        {
+            Transform c = t.Find(child);
+            return c != null && c.gameObject.activeSelf;
         }
 
         static Game.Main.View.Scene.Scene Scene()
