@@ -11,9 +11,16 @@ namespace Game.Tests
         public void MapItemsRunTheirBehaviours()
         {
             Items.Start();
-            // Torch: lit at the lit bonfire, it sets the tree alight. Its release puts the bonfire out (its
-            // click event); turned back upright, the lit torch relights it and goes out.
+            // Bonfire: a tap puts it out in place (one model for both ids), hiding the flame and stopping the fire sound.
             BaseItem torch = Items.Of(1029), fire = Items.Of(1026), tree = Items.Of(1024);
+            Items.Tap(Items.At(fire));
+            Assert.Same(fire, Items.Of(1025));
+            Assert.False(TapTests.Lit(fire));
+            Assert.Null(Sound("sound_fire", true));
+            Items.Tap(Items.At(fire));
+
+            // Torch: lit at the lit bonfire, it sets the tree alight. The bonfire tapped out while the released
+            // torch turns upright on its stand is relit by it; the torch goes out.
             Vector3 home = torch.transform.position;
             World.Press(Items.At(torch, 0.5f));
             World.Move(World.Point(new Vector3(61.4f, -2.5f, 0)), 10);
@@ -22,10 +29,12 @@ namespace Game.Tests
             Assert.Contains(tree.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("efc_fire_1"));
             World.Move(World.Point(home + new Vector3(0.2f, 0.8f, 0)), 10);
             World.Release();
-            Assert.Equal(1, Items.Count(1025));
+            Items.Tap(Items.At(fire), 0);
+            Assert.False(TapTests.Lit(fire));
             World.Frames(120);
             Assert.False(TapTests.Lit(torch));
-            Assert.True(TapTests.Lit(Items.Of(1026)));
+            Assert.Same(fire, Items.Of(1026));
+            Assert.True(TapTests.Lit(fire));
 
             // Ice: three taps crack it, the fourth breaks it into a fish.
             BaseItem ice = Items.Of(1038);
@@ -162,7 +171,7 @@ namespace Game.Tests
             Assert.Equal((180, 120, 100), (c.r, c.g, c.b));
 
             // A tap on the flame of the torch just put back puts it out (sound_fire_out, smoke), so it
-            // no longer relights the bonfire its release put out.
+            // no longer relights the bonfire tapped out after its release.
             BaseItem torch = Items.Of(1029), tree = Items.Of(1024);
             Vector3 home = torch.transform.position;
             World.Press(Items.At(torch, 0.5f));
@@ -170,6 +179,7 @@ namespace Game.Tests
             World.Move(Items.At(tree, 1f), 10);
             World.Move(World.Point(home + new Vector3(0.2f, 0.8f, 0)), 10);
             World.Release();
+            Items.Tap(Items.At(Items.Of(1026)), 0);
             Transform flame = torch.transform.Find("Model/FireEfc");
             Items.Tap(World.Point(flame.position), 30);
             Assert.False(Active(flame, "efc_fire_3"));

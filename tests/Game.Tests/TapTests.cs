@@ -7,12 +7,12 @@ namespace Game.Tests
 {
     public class TapTests
     {
-        /// <summary>Whether the item's Model/FireEfc holds an active flame.</summary>
+        /// <summary>Whether the item's Model/FireEfc holds an active flame (not the smoke left when it goes out).</summary>
         internal static bool Lit(BaseItem item)
         {
             Transform efc = item.transform.Find("Model/FireEfc");
             for (int i = 0; i < efc.childCount; i++)
-                if (efc.GetChild(i).gameObject.activeSelf) return true;
+                if (efc.GetChild(i).gameObject.activeSelf && efc.GetChild(i).name.StartsWith("efc_fire")) return true;
             return false;
         }
 
