@@ -81,7 +81,6 @@ namespace SimpleJSON
 
         public static implicit operator JSONNode(string s) { return s == null ? null : new JSONString(s); }
         public static implicit operator JSONNode(int n) { return new JSONNumber(n); }
-        public static implicit operator JSONNode(float n) { return new JSONNumber(n); }
         public static implicit operator string(JSONNode d) { return ReferenceEquals(d, null) ? null : d.Value; }
         public static implicit operator int(JSONNode d) { return ReferenceEquals(d, null) ? 0 : (int)d.AsDouble(); }
         public static implicit operator float(JSONNode d) { return ReferenceEquals(d, null) ? 0 : (float)d.AsDouble(); }

@@ -25,25 +25,18 @@ namespace UnityEngine
             if (req.bundle == null) Debug.LogError("Unable to open archive file: " + path);
             return req;
         }
-        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? Load(path) : null;
 
         static string Bare(string n) { n = n.ToLowerInvariant(); int s = n.LastIndexOf('/'); if (s >= 0) n = n.Substring(s + 1); int d = n.LastIndexOf('.'); return d > 0 ? n.Substring(0, d) : n; }
 
         /// <summary>Asset by name, case-insensitive, with or without extension.</summary>
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name, Type type)
         {
             foreach (var a in assets) if (type.IsInstanceOfType(a.obj) && string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase)) return a.obj;
             foreach (var a in assets) if (type.IsInstanceOfType(a.obj) && Bare(a.name) == Bare(name)) return a.obj;
             return null;
         }
-        public AssetBundleRequest LoadAssetAsync(string name) => new AssetBundleRequest { loaded = LoadAsset(name) };
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => new AssetBundleRequest { loaded = LoadAsset(name, typeof(T)) };
         public T[] LoadAllAssets<T>() where T : Object { var l = new List<T>(); foreach (var a in assets) if (a.obj is T t) l.Add(t); return l.ToArray(); }
-        public Object[] LoadAllAssets() => assets.Select(a => a.obj).ToArray();
-        public string[] GetAllAssetNames() => assets.Select(a => a.name.ToLowerInvariant()).ToArray();
-        public bool Contains(string name) => LoadAsset(name) != null;
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (var a in assets) Engine.DestroyNow(a.obj);
@@ -110,12 +103,9 @@ namespace UnityEngine
         public AssetBundle assetBundle => bundle;
     }
 
-    /// <summary>Result of LoadAssetAsync (done on a later frame).</summary>
+    /// <summary>A bundle asset request (the game only declares a field of this type).</summary>
     public class AssetBundleRequest : AsyncOperation
     {
-        internal Object loaded;
-        public Object asset => loaded;
-        public Object[] allAssets => loaded == null ? new Object[0] : new[] { loaded };
     }
 
     /// <summary>Bundle dependencies from the manifest bundle.</summary>
@@ -137,7 +127,6 @@ namespace UnityEngine
             }
             return seen.ToArray();
         }
-        public string[] GetAllAssetBundles() => new List<string>(deps.Keys).ToArray();
     }
 
     /// <summary>Builds a template GameObject tree from a prefab NODE.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for Unity (UnityEngine): written for this project; not Unity's code.
 // Plain-state components and assets: Camera, Renderer/SpriteRenderer, Sprite, Material, Shader, Light,
 // AudioSource, AudioClip, Animator, Animation, ParticleSystem, TextAsset, Font, CanvasGroup. No rendering, no sound.
-using System.Text;
 
 namespace UnityEngine
 {
@@ -10,10 +9,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float depth;
-        public int cullingMask = -1;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
         /// <summary>The enabled camera on an active object tagged MainCamera.</summary>
         public static Camera main
@@ -47,18 +42,12 @@ namespace UnityEngine
     /// <summary>Something drawn (nothing is drawn here).</summary>
     public class Renderer : Component
     {
-        public bool enabled = true;
-        public Material material;
-        public Material sharedMaterial { get => material; set => material = value; }
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     /// <summary>A blank sprite: a name and a size (default 1 x 1 units, 100 pixels per unit).</summary>
@@ -66,8 +55,6 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
         public Bounds bounds => new Bounds(Vector3.zero, size);
-        public Rect rect => new Rect(0, 0, size.x * 100f, size.y * 100f);
-        public float pixelsPerUnit => 100f;
     }
 
     public class Shader : Object
@@ -78,18 +65,14 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
-        public Color color = Color.white;
         internal Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-        public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
+        public Material(Shader shader) { name = shader?.name ?? ""; }
     }
 
     public class Light : Behaviour
     {
         public float intensity = 1f;
         public float range = 10f;
-        public Color color = Color.white;
     }
 
     public class AudioClip : Object
@@ -102,26 +85,18 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         public float volume = 1f;
-        public float pitch = 1f;
-        float playEnd = -1f, oneShotEnd = -1f;
+        float playEnd = -1f;
         bool playing;
-        public bool isPlaying => (playing && (loop || Engine.time < playEnd)) || Engine.time < oneShotEnd;
+        public bool isPlaying => playing && (loop || Engine.time < playEnd);
         public void Play() { playing = true; playEnd = Engine.time + (clip != null ? clip.length : 0f); }
-        public void Stop() { playing = false; oneShotEnd = -1f; }
-        public void Pause() => playing = false;
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
-        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) oneShotEnd = System.Math.Max(oneShotEnd, Engine.time + c.length); }
+        public void Stop() { playing = false; }
     }
 
     /// <summary>Remembers the state last played.</summary>
     public class Animator : Behaviour
     {
-        public float speed = 1f;
         public string currentState;
-        public void Play(string stateName) => Play(stateName, -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime) => currentState = stateName;
     }
@@ -129,36 +104,21 @@ namespace UnityEngine
     /// <summary>Remembers that it was played.</summary>
     public class Animation : Behaviour
     {
-        public string clipName = "";
         public int playCount;
         public bool isPlaying => playCount > 0;
         public bool Play() { playCount++; return true; }
-        public bool Play(string animation) { clipName = animation; playCount++; return true; }
     }
 
     /// <summary>Plain particle settings; the module structs write through to the system.</summary>
     public class ParticleSystem : Component
     {
         public MinMaxGradient startColor = new MinMaxGradient(Color.white);
-        public MinMaxCurve startSize = 1f, startSpeed = 5f, startLifetime = 5f;
+        public MinMaxCurve startSize = 1f, startSpeed = 5f;
         public bool loop = true;
-        public float duration = 5f;
         public float shapeRadius = 1f;
-        public float shapeAngle = 25f;
-        public Vector3 shapeScale = Vector3.one;
-        public float emissionRate = 10f;
-        public bool emissionEnabled = true;
-        bool playing = true;
-        public bool isPlaying => playing;
-        public void Play() => playing = true;
-        public void Play(bool withChildren) => playing = true;
-        public void Stop() => playing = false;
-        public void Stop(bool withChildren) => playing = false;
-        public void Clear() { }
 
         public MainModule main => new MainModule(this);
         public ShapeModule shape => new ShapeModule(this);
-        public EmissionModule emission => new EmissionModule(this);
 
         public struct MainModule
         {
@@ -167,30 +127,18 @@ namespace UnityEngine
             public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value; }
             public MinMaxCurve startSize { get => ps.startSize; set => ps.startSize = value; }
             public MinMaxCurve startSpeed { get => ps.startSpeed; set => ps.startSpeed = value; }
-            public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
             public bool loop { get => ps.loop; set => ps.loop = value; }
-            public float duration { get => ps.duration; set => ps.duration = value; }
         }
         public struct ShapeModule
         {
             readonly ParticleSystem ps;
             internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
             public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; }
-            public float angle { get => ps.shapeAngle; set => ps.shapeAngle = value; }
-            public Vector3 scale { get => ps.shapeScale; set => ps.shapeScale = value; }
-        }
-        public struct EmissionModule
-        {
-            readonly ParticleSystem ps;
-            internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => ps.emissionRate; set => ps.emissionRate = value.constant; }
         }
         public struct MinMaxGradient
         {
             public Color color;
             public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
         }
         public struct MinMaxCurve
         {
@@ -205,9 +153,7 @@ namespace UnityEngine
     {
         internal byte[] data = new byte[0];
         public TextAsset() { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         public byte[] bytes => data;
-        public string text => Encoding.UTF8.GetString(data);
     }
 
     public class Font : Object { }
@@ -216,8 +162,5 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 }

@@ -21,7 +21,7 @@ namespace UnityEngine
         public static event Action Tick;
         /// <summary>Exceptions thrown by game code called from the loop (each also printed).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        /// <summary>Labels drawn by GUI.Button / GUI.Label in this frame's OnGUI.</summary>
+        /// <summary>Labels drawn by GUI.Button in this frame's OnGUI.</summary>
         public static readonly List<string> GuiLabels = new List<string>();
 
         internal static bool buildingTemplate;
@@ -200,7 +200,7 @@ namespace UnityEngine
                 Debug.LogWarning("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, methodName = name };
+            var c = new Coroutine { owner = owner, methodName = name };
             c.stack.Push(routine);
             coroutines.Add(c);
             Advance(c);

@@ -84,14 +84,11 @@ namespace UnityEngine
     /// <summary>Filter for overlap queries (no filtering is done).</summary>
     public struct ContactFilter2D { }
 
-    /// <summary>One hit of a 2-D ray query; true when it hit something.</summary>
+    /// <summary>One hit of a 2-D ray query.</summary>
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     /// <summary>2-D queries and the trigger step.</summary>
@@ -128,7 +125,7 @@ namespace UnityEngine
                 }
                 c.GetBox(out Vector2 min, out Vector2 max);
                 if (!RayBox(origin, dir, min, max, out float t) || t > distance) continue;
-                hits.Add((new RaycastHit2D { collider = c, point = origin + dir * t, distance = t }, t));
+                hits.Add((new RaycastHit2D { collider = c, point = origin + dir * t }, t));
             }
             // A stable sort keeps hierarchy order among equal keys.
             var sorted = new List<RaycastHit2D>();
@@ -222,9 +219,6 @@ namespace UnityEngine
             foreach (long k in keys) pairs.Remove(k);
             foreach (var (a, b) in ended) SendPair(a, b, "OnTriggerExit2D");
         }
-
-        /// <summary>Forgets every pair (Engine.Reset).</summary>
-        internal static void Clear() => pairs.Clear();
 
         /// <summary>Sends the message to both colliders' objects and to each one's rigidbody object.</summary>
         static void SendPair(Collider2D a, Collider2D b, string message)

@@ -12,10 +12,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.deltaTime;
-        public static float unscaledDeltaTime => Engine.deltaTime;
-        public static float fixedDeltaTime { get => Engine.deltaTime; set { } }
         public static float time => Engine.time;
-        public static float unscaledTime => Engine.time;
         public static float realtimeSinceStartup => Engine.time;
         public static int frameCount => Engine.frameCount;
     }
@@ -27,9 +24,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     /// <summary>Keys (Unity's numbering for the ones listed).</summary>
@@ -45,10 +40,9 @@ namespace UnityEngine
     /// <summary>The pointer fed by the host: mouse button 0 and a single touch that follows it.</summary>
     public static class Input
     {
-        internal static Vector2 pos, delta;
+        internal static Vector2 pos;
         internal static bool held, down, up, moved;
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> keysLastFrame = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition => pos;
         public static bool GetMouseButton(int button) => button == 0 && held;
@@ -58,28 +52,23 @@ namespace UnityEngine
         public static int touchCount => held || up ? 1 : 0;
         public static Touch GetTouch(int index) => new Touch
         {
-            fingerId = 0, position = pos, deltaPosition = delta, tapCount = 1,
+            fingerId = 0, position = pos,
             phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : moved ? TouchPhase.Moved : TouchPhase.Stationary
         };
-        public static Touch[] touches => touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) };
-        public static bool multiTouchEnabled { get; set; }
         public static bool GetKey(KeyCode key) => keys.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !keysLastFrame.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && keysLastFrame.Contains(key);
 
-        internal static void Down(Vector2 p) { delta = Vector2.zero; pos = p; held = true; down = true; }
-        internal static void Move(Vector2 p) { delta += p - pos; pos = p; if (held) moved = true; }
+        internal static void Down(Vector2 p) { pos = p; held = true; down = true; }
+        internal static void Move(Vector2 p) { pos = p; if (held) moved = true; }
         internal static void Up() { if (!held) return; held = false; up = true; }
         internal static void EndFrame()
         {
-            down = up = moved = false; delta = Vector2.zero;
-            keysLastFrame.Clear(); keysLastFrame.UnionWith(keys);
+            down = up = moved = false;
         }
-        internal static void Clear() { EndFrame(); held = false; pos = Vector2.zero; keys.Clear(); keysLastFrame.Clear(); }
+        internal static void Clear() { EndFrame(); held = false; pos = Vector2.zero; keys.Clear(); }
     }
 
-    public struct Resolution { public int width, height, refreshRate; }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public struct Resolution { public int width, height; }
+    public static class SleepTimeout { public const int SystemSetting = -2; }
 
     /// <summary>Screen size, set by the host through Engine.SetScreen.</summary>
     public static class Screen
@@ -87,10 +76,8 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1280;
         public static int height { get; internal set; } = 720;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; }
-        public static float dpi => 160f;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     /// <summary>Paths and player settings.</summary>
@@ -101,10 +88,7 @@ namespace UnityEngine
         public static string streamingAssetsPath { get => streaming ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); set => streaming = value; }
         /// <summary>Default: the current folder.</summary>
         public static string persistentDataPath { get => persistent ?? Directory.GetCurrentDirectory(); set => persistent = value; }
-        public static string dataPath => AppContext.BaseDirectory;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     /// <summary>Logging: one line to standard output.</summary>
@@ -112,13 +96,10 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Console.WriteLine(message);
-        public static void LogFormat(string format, params object[] args) => Console.WriteLine(string.Format(format, args));
         public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Console.WriteLine("[Error] " + message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Engine.Report(e);
     }
 
@@ -126,9 +107,7 @@ namespace UnityEngine
     public static class GUI
     {
         public static Color backgroundColor { get; set; } = Color.white;
-        public static Color color { get; set; } = Color.white;
         public static bool Button(Rect position, string text) { Engine.GuiLabels.Add(text); return false; }
-        public static void Label(Rect position, string text) => Engine.GuiLabels.Add(text);
     }
 
     /// <summary>Saved keys in playerprefs.json under Application.persistentDataPath, written on every change.</summary>
@@ -178,7 +157,6 @@ namespace UnityEngine
         public static bool HasKey(string key) => D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key);
         public static void DeleteKey(string key) { Drop(key); Write(); }
         public static void DeleteAll() { D.ints.Clear(); D.floats.Clear(); D.strings.Clear(); Write(); }
-        public static void Save() => Write();
     }
 
     /// <summary>Resource unloading (nothing to do here).</summary>
@@ -188,11 +166,5 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.All)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.All)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.All)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.All)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.All)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.All)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } }
 }

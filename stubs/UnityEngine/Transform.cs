@@ -20,7 +20,6 @@ namespace UnityEngine
             public double a, b, c, d, tx, ty, sz, tz;
             public static M Identity => new M { a = 1, d = 1, sz = 1 };
             public Vector3 Apply(Vector3 p) => new Vector3((float)(a * p.x + b * p.y + tx), (float)(c * p.x + d * p.y + ty), (float)(sz * p.z + tz));
-            public Vector3 ApplyDir(Vector3 p) => new Vector3((float)(a * p.x + b * p.y), (float)(c * p.x + d * p.y), (float)(sz * p.z));
             public static M operator *(M m, M n) => new M
             {
                 a = m.a * n.a + m.b * n.c, b = m.a * n.b + m.b * n.d, c = m.c * n.a + m.d * n.c, d = m.c * n.b + m.d * n.d,
@@ -45,7 +44,6 @@ namespace UnityEngine
         internal M ParentWorld => parentTr == null ? M.Identity : parentTr.World;
 
         public Transform parent { get => parentTr; set => SetParent(value, true); }
-        public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
@@ -60,17 +58,8 @@ namespace UnityEngine
         public Vector3 localScale { get => lscale; set => lscale = value; }
         /// <summary>Product of the scales up the hierarchy (rotation ignored).</summary>
         public Vector3 lossyScale => parentTr == null ? lscale : Vector3.Scale(parentTr.lossyScale, lscale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 TransformPoint(Vector3 p) => World.Apply(p);
         public Vector3 InverseTransformPoint(Vector3 p) => World.Inverse().Apply(p);
-        public Vector3 TransformDirection(Vector3 v) => rotation * v;
-        public Vector3 TransformVector(Vector3 v) => World.ApplyDir(v);
-        public void Translate(Vector3 v) => position += TransformDirection(v);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler) => lrot += euler;
-        public void Rotate(float x, float y, float z) => lrot += new Vector3(x, y, z);
 
         public void SetParent(Transform p) => SetParent(p, true);
         /// <summary>Re-parents, keeping world position, rotation and scale when worldPositionStays.</summary>
@@ -107,16 +96,7 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTr) if (ReferenceEquals(t, p)) return true; return false; }
-        public int GetSiblingIndex() => parentTr == null ? 0 : parentTr.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTr == null) return;
-            var l = parentTr.children; l.Remove(this); l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         /// <summary>Replaces this transform with a RectTransform carrying the same state.</summary>
         internal RectTransform ToRect()
@@ -138,17 +118,6 @@ namespace UnityEngine
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
         /// <summary>The local x and y position.</summary>
         public Vector2 anchoredPosition { get => new Vector2(lpos.x, lpos.y); set => lpos = new Vector3(value.x, value.y, lpos.z); }
-        /// <summary>Local rect centred on the pivot.</summary>
-        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size) { if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size; }
-        public enum Axis { Horizontal, Vertical }
-        /// <summary>World corners: bottom-left, top-left, top-right, bottom-right.</summary>
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
     }
 
     /// <summary>Screen / rect conversions.</summary>
@@ -167,12 +136,6 @@ namespace UnityEngine
             worldPoint = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(screenPoint);
             worldPoint.z = rect.position.z;
             return true;
-        }
-        /// <summary>True when the screen point falls inside the rect.</summary>
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 p);
-            return rect.rect.Contains(p);
         }
     }
 }

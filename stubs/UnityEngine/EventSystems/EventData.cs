@@ -23,15 +23,11 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         /// <summary>The object that took PointerDown (or would take the click).</summary>
         public GameObject pointerPress { get; set; }
-        /// <summary>The object under the pointer when it went down.</summary>
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
         /// <summary>The canvas camera of the press.</summary>
         public Camera pressEventCamera { get; set; }
-        /// <summary>The canvas camera of the current hover.</summary>
-        public Camera enterEventCamera { get; set; }
         /// <summary>Objects the pointer is inside (the hit and its ancestors).</summary>
         public List<GameObject> hovered = new List<GameObject>();
         public bool IsPointerMoving() => delta.x != 0f || delta.y != 0f;
@@ -41,7 +37,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public UI.GraphicRaycaster module { get; set; }
     }
 
     /// <summary>Marks event handler interfaces.</summary>

@@ -29,9 +29,6 @@ namespace UnityEngine.EventSystems
             if (pressed && (up || !held)) Release(pos);
         }
 
-        /// <summary>Forgets the press in progress (Engine.Reset).</summary>
-        internal static void Reset() { data = null; pressed = false; mouseTarget = null; }
-
         static void Press(Vector2 pos)
         {
             pressed = true;
@@ -45,12 +42,10 @@ namespace UnityEngine.EventSystems
                 RaycastResult r = UIRaycast(pos, out Camera cam);
                 hit = r.gameObject;
                 data.pressEventCamera = cam;
-                data.enterEventCamera = cam;
                 EnterExit(hit);
                 GameObject press = ExecuteHierarchy(hit, Ev.Down);
                 if (press == null) press = Handler(hit, Ev.Click);
                 data.pointerPress = press;
-                data.rawPointerPress = hit;
                 data.pointerDrag = Handler(hit, Ev.Drag);
             }
             if (hit != null) return;
@@ -69,7 +64,6 @@ namespace UnityEngine.EventSystems
                 data.delta = pos - data.position;
                 data.position = pos;
                 RaycastResult r = UIRaycast(pos, out Camera cam);
-                data.enterEventCamera = cam;
                 EnterExit(r.gameObject);
                 Drag();
             }
@@ -93,7 +87,6 @@ namespace UnityEngine.EventSystems
                 Execute(data.pointerPress, Ev.Up);
                 data.eligibleForClick = false;
                 data.pointerPress = null;
-                data.rawPointerPress = null;
             }
             Execute(data.pointerDrag, Ev.Drag);
         }
@@ -113,7 +106,6 @@ namespace UnityEngine.EventSystems
                 if (data.pointerDrag != null && data.dragging) Execute(data.pointerDrag, Ev.EndDrag);
                 data.eligibleForClick = false;
                 data.pointerPress = null;
-                data.rawPointerPress = null;
                 data.dragging = false;
                 data.pointerDrag = null;
                 EnterExit(null);

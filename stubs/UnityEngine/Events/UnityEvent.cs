@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    /// <summary>A callback with no argument.</summary>
-    public delegate void UnityAction();
     /// <summary>A callback with one argument.</summary>
     public delegate void UnityAction<T0>(T0 arg0);
 
@@ -14,7 +12,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 
         /// <summary>Calls every listener registered when the call starts.</summary>
         public void Invoke(T0 arg0)

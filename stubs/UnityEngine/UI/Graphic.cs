@@ -8,7 +8,6 @@ namespace UnityEngine.UI
         public Color color { get; set; } = Color.white;
         public Material material { get; set; }
         public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     /// <summary>A UI image.</summary>
@@ -25,6 +24,5 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public Font font { get; set; }
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine.UI
                 if (!g.enabled || !g.raycastTarget || !(g.transform is RectTransform rt)) continue;
                 Vector3 local = rt.InverseTransformPoint(world);
                 if (System.Math.Abs(local.x) > rt.sizeDelta.x / 2f || System.Math.Abs(local.y) > rt.sizeDelta.y / 2f) continue;
-                resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this });
+                resultAppendList.Add(new RaycastResult { gameObject = g.gameObject });
             }
         }
     }
