@@ -16,13 +16,6 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
 
-        /// <summary>Turning a collider off ends its touching pairs at once (OnTriggerExit2D); on again, the next step sends fresh enters.</summary>
-        public new bool enabled
-        {
-            get => base.enabled;
-            set { bool was = base.enabled; base.enabled = value; if (was && !value) Physics2D.ColliderDisabled(this); }
-        }
-
         /// <summary>World box of the collider.</summary>
         internal abstract void GetBox(out Vector2 min, out Vector2 max);
 
