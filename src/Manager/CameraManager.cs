@@ -1,5 +1,6 @@
 using UnityEngine;
 using Game.Core;
+using Game.Main.Event;
 
 namespace Game.Manager
 {
@@ -92,7 +93,7 @@ namespace Game.Manager
             float min = wSize;
             float range = border - wSize - min;
             float percent = range > 0 ? Mathf.Clamp01((t.position.x - min) / range) : 0f;
-            Fire(new BaseEvent("game.camera_pos_change", percent));
+            Fire(new BaseEvent(GameEvent.CAMERA_POS_CHANGED, percent));
         }
 
         public Vector3 GetCameraPosition()

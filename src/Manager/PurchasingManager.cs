@@ -1,4 +1,5 @@
 using Game.Core;
+using Game.Main.Event;
 using Store;
 
 namespace Game.Manager
@@ -33,7 +34,7 @@ namespace Game.Manager
 
         private void OnResult(bool paid)
         {
-            GlobalEventSystem.Fire(new BaseEvent("game.purchasing_result", paid));
+            GlobalEventSystem.Fire(new BaseEvent(GameEvent.PURCHASING_RESULT, paid));
         }
     }
 }

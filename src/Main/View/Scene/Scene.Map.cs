@@ -103,8 +103,8 @@ namespace Game.Main.View.Scene
 			{
 				mapEvents[evts[i].eventId] = evts[i];
 			}
-			GlobalEventSystem.Bind("game.active_evt", OnActiveEvt);
-			GlobalEventSystem.Bind("game.stop_evt", OnStopEvt);
+			GlobalEventSystem.Bind(GameEvent.ACTIVE_EVT, OnActiveEvt);
+			GlobalEventSystem.Bind(GameEvent.STOP_EVT, OnStopEvt);
 			InitEffects();
 			resLoader.Destroy();
 			Fire(new BaseEvent(LoadEvent.LOAD_COMPLETE));
@@ -341,8 +341,8 @@ namespace Game.Main.View.Scene
 			firefly1s = null;
 			firefly2s = null;
 			snow1s = null;
-			GlobalEventSystem.UnBind("game.active_evt", OnActiveEvt);
-			GlobalEventSystem.UnBind("game.stop_evt", OnStopEvt);
+			GlobalEventSystem.UnBind(GameEvent.ACTIVE_EVT, OnActiveEvt);
+			GlobalEventSystem.UnBind(GameEvent.STOP_EVT, OnStopEvt);
 			mapEvents.Clear();
 			if(map != null)
 			{
