@@ -1,3 +1,4 @@
+using System;
 using System.Buffers.Binary;
 using System.IO;
 using System.Text;
@@ -46,36 +47,30 @@ namespace Game.Utils
 
         public static int[] ReadInt32Array(MemoryStream ms)
         {
-            int count = ReadInt32(ms);
-            if (count == 0) return null;
-            int[] arr = new int[count];
-            for (int i = 0; i < count; i++)
-            {
-                arr[i] = ReadInt32(ms);
-            }
-            return arr;
+            return ReadArray(ms, ReadInt32);
         }
 
         public static float[] ReadFloat32Array(MemoryStream ms)
         {
-            int count = ReadInt32(ms);
-            if (count == 0) return null;
-            float[] arr = new float[count];
-            for (int i = 0; i < count; i++)
-            {
-                arr[i] = ReadFloat32(ms);
-            }
-            return arr;
+            return ReadArray(ms, ReadFloat32);
         }
 
         public static string[] ReadStringArray(MemoryStream ms)
         {
+            return ReadArray(ms, ReadString);
+        }
+
+        /// <summary>
+        /// An Int32 count, then that many elements read by readOne; a count of 0 gives null.
+        /// </summary>
+        private static T[] ReadArray<T>(MemoryStream ms, Func<MemoryStream, T> readOne)
+        {
             int count = ReadInt32(ms);
             if (count == 0) return null;
-            string[] arr = new string[count];
+            T[] arr = new T[count];
             for (int i = 0; i < count; i++)
             {
-                arr[i] = ReadString(ms);
+                arr[i] = readOne(ms);
             }
             return arr;
         }
