@@ -34,6 +34,9 @@ namespace Game.Tests
         public void FindsAStraightOrSmoothedPath()
         {
             Assert.Equal("0,0 5,0", Path("S....E"));
+            // Clear 45-degree lines from the grid's edge rows, both ways.
+            Assert.Equal("0,0 3,3", Path("...E", "....", "....", "S..."));
+            Assert.Equal("3,3 0,0", Path("...S", "....", "....", "E..."));
             Assert.Equal("0,1 2,3 5,1", Path("......",
                                              "..#...",
                                              "S.#..E",

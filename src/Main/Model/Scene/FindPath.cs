@@ -247,11 +247,11 @@ namespace Game.Main.Model.Scene {
 			// slip between two touching barriers.
 			if (Mathf.Abs(p1.x - p2.x) == Mathf.Abs(p1.y - p2.y)) {
 				if (p1.x < p2.x && p1.y < p2.y) {
-					if (isBarrier(p1.x, p1.y + 1) || isBarrier(p1.x, p1.y - 1)) {
+					if (isBarrier(p1.x, p1.y + 1) || isBarrier(p2.x, p2.y - 1)) {
 						return false;
 					}
 				} else if (p1.x > p2.x && p1.y > p2.y) {
-					if (isBarrier(p1.x, p1.y - 1) || isBarrier(p1.x, p1.y + 1)) {
+					if (isBarrier(p1.x, p1.y - 1) || isBarrier(p2.x, p2.y + 1)) {
 						return false;
 					}
 				} else if (p1.x < p2.x && p1.y > p2.y) {
