@@ -1,4 +1,4 @@
-// Stand-in for the admob Unity plugin (namespace admob): written for this project from the game's calls; logs each call, never has an ad ready.
+// Stand-in for the admob Unity plugin (namespace admob): written for this project from the game's calls; logs each call; an interstitial is ready once loaded, until it is shown.
 using UnityEngine;
 
 namespace admob
@@ -16,6 +16,7 @@ namespace admob
     public class Admob
     {
         static Admob instance;
+        bool interstitialReady;
 
         /// <summary>The single instance.</summary>
         public static Admob Instance()
@@ -33,15 +34,25 @@ namespace admob
             Debug.Log("admob.showBannerRelative(" + size + ", " + position + ", " + marginY + ", " + instanceName + ")");
         }
 
-        public void loadInterstitial() { Debug.Log("admob.loadInterstitial()"); }
-
-        /// <summary>No ad is ever ready.</summary>
-        public bool isInterstitialReady()
+        /// <summary>The requested ad is ready at once.</summary>
+        public void loadInterstitial()
         {
-            Debug.Log("admob.isInterstitialReady() -> false");
-            return false;
+            Debug.Log("admob.loadInterstitial()");
+            interstitialReady = true;
         }
 
-        public void showInterstitial() { Debug.Log("admob.showInterstitial()"); }
+        /// <summary>Whether a loaded ad waits to be shown.</summary>
+        public bool isInterstitialReady()
+        {
+            Debug.Log("admob.isInterstitialReady() -> " + (interstitialReady ? "true" : "false"));
+            return interstitialReady;
+        }
+
+        /// <summary>Shows the loaded ad and uses it up.</summary>
+        public void showInterstitial()
+        {
+            Debug.Log("admob.showInterstitial()");
+            interstitialReady = false;
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace Game.Tests
             // One request however many frames pass: the flag holds it until an ad is shown.
             Assert.Equal(1, Count(game, "admob.loadInterstitial()"));
 
-            // Opening a puzzle is a placement; the stand-in has no ad ready, so another load is asked for.
+            // Opening a puzzle is a placement: the ad loaded at the scene's start is shown, then the next is asked for.
             string place = Log(() =>
             {
                 World.Click("Wheel/BtnBook/CloseSmall");
@@ -59,9 +59,10 @@ namespace Game.Tests
                 World.Frames(30);
             });
             Assert.True(World.Active("Canvas/UILayer/PuzzleView"));
-            Assert.Contains("admob.isInterstitialReady() -> false\n", place.Replace("\r", ""));
+            Assert.Contains("admob.isInterstitialReady() -> true\n", place.Replace("\r", ""));
+            Assert.Equal(1, Count(place, "admob.showInterstitial()"));
             Assert.Equal(1, Count(place, "admob.loadInterstitial()"));
-            Assert.DoesNotContain("admob.showInterstitial()", place);
+            Assert.True(place.IndexOf("admob.showInterstitial()") < place.IndexOf("admob.loadInterstitial()"));
             Assert.Null(typeof(Singleton<PurchasingManager>).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
             Assert.Empty(Engine.Exceptions);
         }
