@@ -36,8 +36,13 @@ namespace Game.Tests
             Assert.Same(fire, Items.Of(1026));
             Assert.True(TapTests.Lit(fire));
 
-            // Ice: three taps crack it, the fourth breaks it into a fish.
+            // Ice: a crack fades back to the whole block; three taps crack it, the fourth breaks it into a fish.
             BaseItem ice = Items.Of(1038);
+            SpriteRenderer block = ice.transform.Find("Block").GetComponent<SpriteRenderer>();
+            Items.Tap(Items.At(ice), 6 * 60);
+            // The crack has faded and reset; the block picture stays.
+            Assert.Null(((SpriteItem)ice).sprite.sprite);
+            Assert.Equal("ice", block.sprite.name);
             for (int i = 0; i < 4; i++)
                 Items.Tap(Items.At(ice));
             Assert.Equal(1, Items.Count(1002));
@@ -71,11 +76,22 @@ namespace Game.Tests
             Assert.Equal(0, Items.Count(1001));
             Assert.Equal(1, Items.Count(1021));
 
-            // The big cat (fatNum -1) starves after 60 s and bursts back into a small cat.
+            // The grown cat is a new item at its own scale: it can still be dragged, and it eats again.
+            BaseItem middle = Items.Of(1021);
+            Assert.Equal(1.25f, middle.transform.localScale.y);
+            Vector3 to = middle.transform.position + new Vector3(-1.5f, 0, 0);
+            Items.DragTo(middle, to, 120);
+            Assert.Equal(to.x, middle.transform.position.x, 1);
+            Items.DragTo(Scene().CreateItem(1003, to + new Vector3(3f, 0, 0)), middle.transform.Find("Model/EatArea").position + new Vector3(0, 0.1f, 0), 240);
+            Assert.Equal(0, Items.Count(1003));
+            Assert.Equal(1, ((AnimalItem)middle).eatNum);
+
+            // The big cat (fatNum -1) starves after 60 s and bursts back into a small cat at scale 1.
             Assert.Equal(1, Items.Count(1022));
             World.Frames(60 * 60);
             Assert.Equal(0, Items.Count(1022));
             Assert.Equal(1, Items.Count(1001));
+            Assert.Equal(1f, Items.Of(1001).transform.localScale.y);
             Assert.Empty(Engine.Exceptions);
         }
 
