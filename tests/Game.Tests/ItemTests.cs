@@ -60,6 +60,12 @@ namespace Game.Tests
             Items.Tap(Items.At(Items.Of(1034)));
             Assert.True(World.Active("Map/SceneLayer/Item/" + Items.Of(1034).name + "/Model/Bird"));
             Assert.Contains(World.Find("AudioManager").GetComponents<AudioSource>(), a => a.clip != null && a.clip.name == "sound_bird" && a.isPlaying);
+
+            // A spine item given another skin goes back to its own (an empty skin name means "default").
+            SpineItem bigTree = (SpineItem)Items.Of(1013);
+            bigTree.SetSkin("autumn");
+            bigTree.SetSkin(bigTree.data.skin);
+            Assert.Equal("default", bigTree.anim.skeleton.Skin.Name);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -115,6 +121,9 @@ namespace Game.Tests
             Assert.Null(Sound("sound_bee", true));
 
             // Cloud from the hill: a tap rains under it with its sound; a second tap ends cloud and sound.
+            // Its flight is random, and the seed keeps it in view; it sits at a depth of 1.
+            Random.InitState(1);
+            Game.Main.Model.Scene.SceneModel.Instance.GetItemData(1017).zDistance = 1f;
             Items.Tap(Items.At(Items.Of(1016)), 90);
             BaseItem cloud = Items.Of(1017);
             Assert.InRange(Items.At(cloud).y, 0f, 720f);
@@ -124,6 +133,17 @@ namespace Game.Tests
             Items.Tap(Items.At(cloud), 60);
             Assert.Equal(0, Items.Count(1017));
             Assert.Null(Sound("sound_rain", true));
+
+            // A cloud dropped below its lowest line bounces back up, keeping its depth.
+            Items.Tap(Items.At(Items.Of(1016)), 90);
+            cloud = Items.Of(1017);
+            World.Press(Items.At(cloud));
+            World.Move(World.Point(cloud.transform.position + new Vector3(0, -3f, 0)), 5);
+            Vector3 low = cloud.transform.position;
+            World.Release();
+            World.Frames(60);
+            Assert.True(cloud.transform.position.y > low.y);
+            Assert.Equal(low.z, cloud.transform.position.z);
 
             // Stars: the moon brings out 18 big stars with 2 to 5 small ones each and fades them in; the
             // sun hides them again.

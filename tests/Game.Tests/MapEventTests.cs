@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BasicScript.Event;
+using Game.Component.Event;
 using Game.Core;
 using Game.Main.View.Scene;
 using Game.Manager;
@@ -72,6 +73,25 @@ namespace Game.Tests
             Assert.Equal(EventState.WAIT, map.mapEvents[8].GetState());
             Assert.Equal(x, Camera.main.transform.position.x);
             Assert.DoesNotContain(8, ended);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PanAndMoveThatStartAtTheirTargetEndAtOnce()
+        {
+            Map map = Start();
+            // camera.8 on both axes, the camera already on its target; it chains to move.15, the
+            // ball already on its target.
+            EventClrCamera pan = (EventClrCamera)map.mapEvents[8];
+            Vector3 cam = Camera.main.transform.position;
+            pan.isMoveY = true;
+            pan.target = cam;
+            Scene.Instance.GetItem(3).transform.position = World.Find("Map/Event/move.15/Target").transform.position;
+            Active(8);
+            World.Frames(5);
+            Assert.Contains(8, ended);
+            Assert.Contains(15, ended);
+            Assert.Equal(cam, Camera.main.transform.position);
             Assert.Empty(Engine.Exceptions);
         }
 

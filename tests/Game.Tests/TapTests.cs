@@ -33,6 +33,11 @@ namespace Game.Tests
             Assert.Equal("on", lamp.transform.Find("Model").GetComponent<SpriteRenderer>().sprite.name);
             Assert.NotNull(GameObject.Find("efc_click"));
 
+            // A quick tap grows a draggable item for a moment; after the release it is back to its size.
+            BaseItem seed = Items.Of(1004);
+            Items.Tap(Items.At(seed), 30);
+            Assert.Equal(seed.data.scale, seed.transform.localScale.y, 3);
+
             Items.Tap(Items.At(Items.Of(1026)));
             BaseItem outFire = Items.Of(1025);
             Assert.False(Lit(outFire));

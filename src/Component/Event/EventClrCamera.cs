@@ -116,14 +116,13 @@ namespace Game.Component.Event
                 {
                     float x = Mathf.Abs(this.cameraTf.position.x - this.target.x);
                     float y = Mathf.Abs(this.cameraTf.position.y - this.target.y);
-                    // If the camera is already at the target, dis is 0 and the division gives NaN
-                    // speeds.
                     float dis = Mathf.Sqrt(x * x + y * y);
 
                     // Splits speed along the direction of travel. For example, dx 3, dy 4 and
-                    // speed 5 give speedX 3 and speedY 4, reaching the target in 1 second.
-                    this.speedX = this.speed * x / dis;
-                    this.speedY = this.speed * y / dis;
+                    // speed 5 give speedX 3 and speedY 4, reaching the target in 1 second. A camera
+                    // already at the target gets no speed and ends on the next step.
+                    this.speedX = dis > 0f ? this.speed * x / dis : 0f;
+                    this.speedY = dis > 0f ? this.speed * y / dis : 0f;
                     if (this.cameraTf.position.x > this.target.x)
                     {
                         this.speedX = -this.speedX;
@@ -132,8 +131,7 @@ namespace Game.Component.Event
                     {
                         this.speedY = -this.speedY;
                     }
-                    // Time is taken from the x axis only; with no x offset this gives 0/0.
-                    time = Mathf.Abs(x / this.speedX);
+                    time = dis / this.speed;
                 }
                 else if (this.isMoveX)
                 {

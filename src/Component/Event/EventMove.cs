@@ -56,7 +56,7 @@ namespace Game.Component.Event
                 // when none remain. This assumes path is non-null whenever useFindPath is set.
                 if(this.item == null || speedX == 0 && this.speedY == 0)
                 {
-                    if(this.useFindPath && this.path.Count > 0)
+                    if(this.item != null && this.useFindPath && this.path.Count > 0)
                     {
                         CalNextPoint();
                         CalculateSpeed();
@@ -155,11 +155,11 @@ namespace Game.Component.Event
         {
             float x = Mathf.Abs(this.item.position.x - this.target.position.x);
             float y = Mathf.Abs(this.item.position.y - this.target.position.y);
-            // If the item is already at the target, dis is 0 and the speeds become NaN.
+            // An item already at the target gets no speed, so the segment is done on the next step.
             float dis = Mathf.Sqrt(x * x + y * y);
 
-            this.speedX = this.speed * x / dis;
-            this.speedY = this.speed * y / dis;
+            this.speedX = dis > 0f ? this.speed * x / dis : 0f;
+            this.speedY = dis > 0f ? this.speed * y / dis : 0f;
             if(this.item.position.x > this.target.position.x)
             {
                 speedX = -speedX;

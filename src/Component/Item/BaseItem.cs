@@ -479,7 +479,7 @@ namespace Game.Component.Item
             {
                 return;
             }
-            if (zoomStage != 1)
+            if (zoomState != 1)
             {
                 if (zoomState == 0 && zoomStage == 6)
                 {
@@ -493,7 +493,7 @@ namespace Game.Component.Item
         }
         public void ZoomOut()
         {
-            if (zoomStage != 2)
+            if (zoomState != 2)
             {
                 if (zoomState == 0 && zoomStage == 0)
                 {

@@ -81,9 +81,9 @@ namespace Game.Component.Item
                 data.model = Instantiate(model.gameObject).transform;
                 data.model.SetParent(model.parent);
                 data.model.localScale = new Vector3(scale, scale, 1f);
-                // Starts within ±1 of the centre, shifted down by difY, the offset the wander
-                // bounds below are measured around.
-                data.model.localPosition = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f) - difY, 0f);
+                // Starts within ±1 of the centre, shifted up by difY, the offset the wander bounds
+                // below are measured around.
+                data.model.localPosition = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f) + difY, 0f);
                 models.Add(data);
             }
         }

@@ -127,10 +127,9 @@ namespace Game.Component.Item
                         }
                     }
 
-                    // Because of this outer check, the >= 0.1 branch below can never run; the
-                    // scale is still made whole at 0.1 s only through the later shake phase
-                    // leaving scale unchanged.
-                    if (birdAnimTime < 0.1)
+                    // The rise lasts until the bird is at full height, so the frame that passes
+                    // 0.1 s sets the whole scale.
+                    if (bird.localScale.y < 1f)
                     {
                         //A：鸟升起
                         if (birdAnimTime >= 0.1)

@@ -114,9 +114,7 @@ namespace Game.Component.Item
                         }
                         else
                         {
-                            // A -zDistance z offset is added every frame, so z accumulates while
-                            // the cloud moves.
-                            transform.localPosition += new Vector3(speedX * Time.deltaTime, speedY * Time.deltaTime, -data.zDistance);
+                            transform.localPosition += new Vector3(speedX * Time.deltaTime, speedY * Time.deltaTime, 0f);
                         }
                         if (flyTime < 0.5f)
                         {
@@ -134,12 +132,12 @@ namespace Game.Component.Item
 
                     if (flyTime >= 1)
                     {
-                        transform.localPosition += new Vector3(0, speedY * Time.deltaTime, -data.zDistance);
+                        transform.localPosition += new Vector3(0, speedY * Time.deltaTime, 0f);
                         isFly = false;
                     }
                     else
                     {
-                        transform.localPosition += new Vector3(0, speedY * Time.deltaTime, -data.zDistance);
+                        transform.localPosition += new Vector3(0, speedY * Time.deltaTime, 0f);
                     }
                 }
             }

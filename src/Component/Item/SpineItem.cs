@@ -55,8 +55,8 @@ namespace Game.Component.Item
             {
                 skinName = "default";
             }
-            // Skips the change when the requested skin matches the initial skin name.
-            if (anim == null || anim.initialSkinName.Equals(skinName))
+            // Skips the change when the requested skin is the one already shown.
+            if (anim == null || anim.skeleton.Skin != null && anim.skeleton.Skin.Name.Equals(skinName))
             {
                 return;
             }
