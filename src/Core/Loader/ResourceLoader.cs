@@ -114,8 +114,8 @@ namespace Game.Core.Loader
                         yield return new WaitForSeconds(0.02f);
                 }
 
-                // Only dependencies that loaded are recorded in wwws, so only those are released
-                // below.
+                // Every dependency is recorded in wwws, so a failed one is released below too and
+                // a later load tries it again.
                 if (abData.www != null && abData.www.assetBundle != null)
                 {
                     abData.assetBundle = abData.www.assetBundle;//数据结构和依赖的AB包映射
@@ -136,6 +136,7 @@ namespace Game.Core.Loader
                 else
                 {
                     Trace.LogWarning("依赖资源加载失败：" + url);
+                    wwws[i] = new AssetBundleRequestData(abData.www, url, false);
                 }
             }
 
@@ -173,10 +174,8 @@ namespace Game.Core.Loader
                 {
                     abData.assetBundle = abData.www.assetBundle;
                 }
-                if (abData.resource == null)
-                {
-                    abData.resource = abData.assetBundle.LoadAsset(resourceName);
-                }
+                // Loaded by name each time: loaders sharing a bundle may each name another asset.
+                abData.resource = abData.assetBundle.LoadAsset(resourceName);
                
                 // LOAD_COMPLETE handlers run synchronously, so they see resource before this
                 // loader drops its hold on its own bundle.
@@ -198,6 +197,10 @@ namespace Game.Core.Loader
                 isError = true;
                 Trace.Log("资源加载失败：" + url);
                 Fire(new BaseEvent(LoadEvent.LOAD_ERROR));
+                // The failed bundle leaves the cache once nobody holds it, so a later load retries.
+                abData.quoteNum--;
+                if (abData.quoteNum <= 0)
+                    abManager.loadedResources.Remove(url);
             }
 
 

@@ -169,6 +169,10 @@ namespace Game.Core.Loader
             {
                 Trace.Log("Sprite资源加载失败：" + url);
                 Fire(new BaseEvent(LoadEvent.LOAD_ERROR));
+                // A failed cached bundle leaves the cache once nobody holds it, so a later load retries.
+                abData.quoteNum--;
+                if (!isCommonRes && abData.quoteNum <= 0)
+                    abManager.loadedResources.Remove(url);
             }
         }
 
