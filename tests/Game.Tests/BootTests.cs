@@ -1,6 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using Example;
 using Game.Core;
+using Game.Core.Loader;
+using Game.Main.Controller;
+using Game.Main.View.Scene;
 using Game.Main.Model.Scene;
 using Game.Manager;
 using UnityEngine;
@@ -161,6 +166,43 @@ namespace Game.Tests
             World.Click("Canvas/UILayer/MainView/BtnStart");
             Assert.True(World.RunUntil(() => World.Active("Canvas/UILayer/GameView") && World.Find("Canvas/UILayer/LoadingView") == null, 2000));
             Assert.Equal(x, World.Find(meat).transform.position.x, 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ADestroyedViewLoadsAgainAndLoadersOfOneBundleGetTheAssetsTheyName()
+        {
+            World.BootToTitle();
+            SceneController controller = (SceneController)typeof(Client).GetField("sceneClr", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(Client.Instance);
+            ValidationView check = new ValidationView(controller);
+            check.Open();
+            Assert.True(World.RunUntil(() => check.IsOpen, 60));
+            check.Close(true);
+            World.Frames(1);
+            Assert.Null(World.Find("Canvas/UILayer/ValidationView"));
+            check.Open();
+            Assert.True(World.RunUntil(() => check.IsOpen, 60));
+
+            // Two loaders of one bundle, in flight together, each get the asset they name.
+            string dir = Path.Combine(Application.persistentDataPath, "bundles");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "pair"), "{\"assets\": [{\"name\": \"a.prefab\", \"type\": \"GameObject\", \"root\": {\"name\": \"a\"}},"
+                + " {\"name\": \"b.prefab\", \"type\": \"GameObject\", \"root\": {\"name\": \"b\"}}]}");
+            Application.streamingAssetsPath = dir;
+            try
+            {
+                ResourceLoader a = new ResourceLoader("pair", "a.prefab"), b = new ResourceLoader("pair", "b.prefab");
+                a.Load();
+                b.Load();
+                Assert.True(World.RunUntil(() => a.resource != null && b.resource != null, 60));
+                Assert.Equal("a", a.resource.name);
+                Assert.Equal("b", b.resource.name);
+            }
+            finally
+            {
+                Application.streamingAssetsPath = null;
+            }
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -41,6 +41,11 @@ namespace Game.Tests
                                              "..#...",
                                              "S.#..E",
                                              "..#..."));
+            // A node reached again by a cheaper route moves up in the open heap, so the cheaper way
+            // round the barrier wins.
+            Assert.Equal("3,0 3,1 2,2 0,0", Path(".....",
+                                                 "..#..",
+                                                 "E#.S."));
         }
 
         [Fact]

@@ -453,13 +453,18 @@ namespace Game.Main.Controller
                 }
                 else
                 {
-                    // Only counts of 1 to 11 are handled. Canceled touches are not routed, so a
-                    // canceled finger keeps its claims until that slot sees an Ended.
+                    // Only counts of 1 to 11 are handled, and only fingers that have a slot in
+                    // mouseEvtData. Canceled touches are not routed, so a canceled finger keeps
+                    // its claims until that slot sees an Ended.
                     if (Input.touchCount > 0 && Input.touchCount < 12)
                     {
                         for (int i = 0; i < Input.touchCount; i++)
                         {
                             touch = Input.GetTouch(i);
+                            if (touch.fingerId >= mouseEvtData.Length)
+                            {
+                                continue;
+                            }
                             if (touch.phase == TouchPhase.Began)
                             {
                                 TouchButtonDown(touch);
@@ -1135,8 +1140,8 @@ namespace Game.Main.Controller
             {
                 return;
             }
-            mouseCheckModel = val;
-            if (mouseCheckModel == Const.GameConst.MouseCheckType.Origami)
+            // Held fingers are released while still in the old mode, so its handlers let go of them.
+            if (val == Const.GameConst.MouseCheckType.Origami)
             {
                 ReleaseAllTouch();
             }
@@ -1144,6 +1149,7 @@ namespace Game.Main.Controller
             {
                 clrOrigamiTouchId = -1;
             }
+            mouseCheckModel = val;
         }
 
         /// <summary>

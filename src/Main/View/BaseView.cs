@@ -61,6 +61,7 @@ namespace Game.Main.View
                     UIManager.Instance.RemoveView(this);
                     GameObject.Destroy(prefab);
                     prefab = null;
+                    isLoad = false;
                     // Frees bundle assets that no longer have users once the instance is gone.
                     AssetBundleManager.Instance.UnloadUnusedAssets();
                 }

@@ -101,8 +101,10 @@ namespace Game.Main.Model.Scene {
 							if (f < testNode.f) {
 								testNode.f = f;
 								testNode.g = g;
-								testNode.h = g;
+								testNode.h = h;
 								testNode.parent = currentNode;
+								// A node still in the open heap rises to its new place.
+								open.UpdateNode(testNode);
 							}
 						} else {
 							testNode.f = f;

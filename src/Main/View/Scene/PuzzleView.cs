@@ -272,6 +272,7 @@ namespace Game.Main.View.Scene
 			{
 				// An item with no puzzle data falls back to the catalog page.
 				Trace.LogError("物件ID为" + id + "的拼图未配置！");
+				viewType = 0;
 				ChangeViewType(0);
 				ChangePage(curPage);
 			}

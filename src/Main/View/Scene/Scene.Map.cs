@@ -231,8 +231,7 @@ namespace Game.Main.View.Scene
 			{
 				Transform t = GameObject.Instantiate(demo).transform;
 				t.SetParent(demo.transform.parent);
-				// The clone's local position takes the template's world position.
-				t.localPosition = demo.transform.position;
+				t.localPosition = demo.transform.localPosition;
 				t.localScale = Vector3.one;
 				efc[i] = new MapEffect(t, type);
 			}

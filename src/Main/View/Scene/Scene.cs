@@ -1240,6 +1240,7 @@ namespace Game.Main.View.Scene
                     }
                     RemoveMapArchive(item);
                     animals.Remove(item);
+                    bonfires.Remove(item as BonfireItem);
                     items.RemoveAt(i);
                     // Destroy is deferred, so item.data is still readable in the tree-hole check
                     // below.

@@ -314,14 +314,13 @@ namespace Game.Main.View.Scene
             {
                 if (needPlayAudio)
                     PlayWheelSound(true);
-                // Only the right turn checks needPlayAudio. This is why the Init call with false
-                // only silences that branch.
                 SetCurAngle(curAngle + 45,false);
                 ChangeItemSprite(curAngle / 45 + 1, false);
             }
             else if(angle <= leftAngle)
             {
-                PlayWheelSound(false);
+                if (needPlayAudio)
+                    PlayWheelSound(false);
                 SetCurAngle(curAngle - 45,true);
                 if (curAngle / 45 < 4)
                 {
