@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Example;
 using Game.Core;
 using Game.Core.Loader;
-using Game.Main.Controller;
 using Game.Main.View.Scene;
 using Game.Main.Model.Scene;
 using Game.Manager;
@@ -173,9 +171,7 @@ namespace Game.Tests
         public void ADestroyedViewLoadsAgainAndLoadersOfOneBundleGetTheAssetsTheyName()
         {
             World.BootToTitle();
-            SceneController controller = (SceneController)typeof(Client).GetField("sceneClr", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(Client.Instance);
-            ValidationView check = new ValidationView(controller);
+            ValidationView check = new ValidationView(WeatherTests.Scene());
             check.Open();
             Assert.True(World.RunUntil(() => check.IsOpen, 60));
             check.Close(true);

@@ -13,7 +13,7 @@ namespace Game.Tests
     /// </summary>
     public class WeatherTests
     {
-        private static SceneController Scene()
+        internal static SceneController Scene()
         {
             return (SceneController)typeof(Client).GetField("sceneClr", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(Client.Instance);
