@@ -7,7 +7,7 @@ using BasicScript;
 /// </summary>
 public class Trace
 {
-    public static void DRADATIA(object message)
+    public static void Info(object message)
     {
         if (ClientConfig.showLog)
         {
@@ -15,7 +15,7 @@ public class Trace
         }
     }
 
-    public static void OBVOLIX(object message) {
+    public static void Print(object message) {
         if (ClientConfig.showLog)
         {
             Debug.Log(message);

@@ -1207,7 +1207,7 @@ namespace Game.Main.Controller
                 // Payload layout: [0] the item index to change, [1] the new id. The changed item
                 // is then re-checked for overlaps and saved like a drop.
                 object[] proj = (object[])evt.Parameters;
-                Trace.DRADATIA(((int)proj[0]) + " " + ((int)proj[1]));
+                Trace.Info(((int)proj[0]) + " " + ((int)proj[1]));
                 scene.ChangeItemByIndex((int)proj[0], (int)proj[1]);
                 BaseItem arg2 = scene.GetItem((int)proj[0]);
                 if (arg2 != null)
