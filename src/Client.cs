@@ -220,7 +220,7 @@ public class Client : MonoBehaviour
     /// 添加addResourceLoader加载器
     /// 没添加的直接加载，添加的顺序加载
     /// </summary>
-    public void AddResourceLoaderLoader(ResourceLoader loader)
+    public void AddResourceLoader(ResourceLoader loader)
     {
 		loaders.Add (loader);
     }

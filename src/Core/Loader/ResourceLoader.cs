@@ -55,7 +55,7 @@ namespace Game.Core.Loader
                 if (resource == null)
                 {
                 	//加入加载序列 BeginLoad开始
-                    Client.Instance.AddResourceLoaderLoader(this);
+                    Client.Instance.AddResourceLoader(this);
 				
                 }
                 else
