@@ -145,11 +145,11 @@ public class Client : MonoBehaviour
 				maxNum=8-abManager.loadingResNum;
 			}
 
-			bool flag = false;
+			bool started = false;
 
 			for(int i=0;i< loaders.Count;i++){
 				if( maxNum>i ) {
-					flag = true;
+					started = true;
 					if (loaders [i] != null) {
 						loaders [i].BeginLoad ();
 					}
@@ -162,7 +162,7 @@ public class Client : MonoBehaviour
 			}
 
 
-			if (flag) {
+			if (started) {
 				for (int i = loaders.Count - 1; i >= 0; i--) {
 					if (loaders [i] == null) {
 						loaders.RemoveAt (i);
