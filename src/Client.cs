@@ -201,14 +201,14 @@ public class Client : MonoBehaviour
             // the width grows to the device aspect, or the width stays 960 and the height grows.
             // 2340x1080 gives 1387x640, and 1024x768 gives 960x720.
             if (w > sw && h > sh) {
-                float scale = (float)sw / (float)sh;
-                float scale2 = (float)w / (float)h;
+                float designAspect = (float)sw / (float)sh;
+                float screenAspect = (float)w / (float)h;
 
-                if (scale < scale2) {
-                    sw = Mathf.CeilToInt((float)sh * scale2);
+                if (designAspect < screenAspect) {
+                    sw = Mathf.CeilToInt((float)sh * screenAspect);
                 }
-                else if (scale > scale2) {
-                    sh = Mathf.FloorToInt((float)sw / scale2);
+                else if (designAspect > screenAspect) {
+                    sh = Mathf.FloorToInt((float)sw / screenAspect);
                 }
 
                 Screen.SetResolution(sw, sh, true);
