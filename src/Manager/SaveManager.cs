@@ -10,10 +10,10 @@ namespace Game.Manager {
     public class SaveManager : Game.Core.Singleton<SaveManager> {
         private const string IS_SET_CAMERA_POSITION = "isSetCameraPosition";
         /// <summary>
-        /// The misspelled key text is what existing saves are stored under; renaming the string
+        /// The key text is what existing saves are stored under; renaming the string
         /// would orphan previously saved camera positions.
         /// </summary>
-        private const string CAMEPRA_POSITION = "cameraPosition";
+        private const string CAMERA_POSITION = "cameraPosition";
         private const string MAP = "map";
         private const string IS_OPEN_ORIGAMI = "isOpenOrigami";
         private const string IS_UNLOCK_PUZZLE = "is_unlock_puzzle";
@@ -43,9 +43,9 @@ namespace Game.Manager {
         public float cameraPosition {
             // An unset key reads as 0f, which cannot be told apart from a real position of 0;
             // check isSetCameraPosition first.
-            get { return GetFloat(CAMEPRA_POSITION); }
+            get { return GetFloat(CAMERA_POSITION); }
             set {
-                SaveFloat(CAMEPRA_POSITION, value);
+                SaveFloat(CAMERA_POSITION, value);
                 // Writing the position always raises the flag, so the flag stays true once any
                 // position has been saved.
                 isSetCameraPosition = true;
@@ -92,7 +92,7 @@ namespace Game.Manager {
         public void ClearArchive() {
             // Only these four keys are removed; origamiArchive and the puzzle unlock flag survive
             // a clear.
-            PlayerPrefs.DeleteKey(CAMEPRA_POSITION);
+            PlayerPrefs.DeleteKey(CAMERA_POSITION);
             PlayerPrefs.DeleteKey(MAP);
             PlayerPrefs.DeleteKey(IS_OPEN_ORIGAMI);
             PlayerPrefs.DeleteKey(IS_SET_CAMERA_POSITION);
