@@ -87,7 +87,7 @@ namespace Game.Manager
         /// <summary>
         /// Destroys every pool with all its instances, handed out or idle.
         /// </summary>
-        public void ClearPerfabPool()
+        public void ClearPrefabPool()
         {
             foreach (Transform t in spawned.Keys)
             {

@@ -1661,7 +1661,7 @@ namespace Game.Main.View.Scene
                 wheel = null;
             }
             InitData();
-            Singleton<GamePoolManager>.Instance.ClearPerfabPool();
+            Singleton<GamePoolManager>.Instance.ClearPrefabPool();
         }
     }
 }
