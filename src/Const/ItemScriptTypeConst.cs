@@ -7,7 +7,7 @@ namespace Game.Const
     /// These ids select the item script. TREE (6) and BONFIRE (9) are compared against
     /// data.scriptType.
     /// </summary>
-    public const int DEAULT = 0;
+    public const int DEFAULT = 0;
     public const int SPINE = 1;
     public const int SPRITE = 2;
     public const int SUN_MOON = 3;
