@@ -29,7 +29,7 @@ namespace Game.Manager
         public Transform blackMask;
 
 		/// <summary>
-		/// Only declared and never assigned in the constructor; SceneToUIPoint uses uiCamera
+		/// Only declared and never assigned in the constructor; ScreenToUIPoint uses uiCamera
 		/// instead.
 		/// </summary>
 		public Camera camera;
@@ -105,7 +105,7 @@ namespace Game.Manager
         /// 将屏幕坐标转换为UI坐标
         /// </summary>
         /// <param name="point"></param>
-        public Vector2 SceneToUIPoint(Vector3 point)
+        public Vector2 ScreenToUIPoint(Vector3 point)
         {
             Vector2 vector = Vector2.one;
 
