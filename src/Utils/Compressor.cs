@@ -46,13 +46,13 @@ namespace Game.Utils
 
             byte[] buf = new byte[1024];
 
-            int num = 0;
+            int count = 0;
 
             // Reads in 1024-byte chunks until Read returns 0 at the end of the gzip data;
             // malformed input throws from SharpZipLib.
-            while ((num = zipStream.Read(buf, 0, buf.Length)) != 0)
+            while ((count = zipStream.Read(buf, 0, buf.Length)) != 0)
             {
-                outStream.Write(buf, 0, num);
+                outStream.Write(buf, 0, count);
             }
 
             inStream.Dispose();
