@@ -75,13 +75,13 @@ namespace Game.Core
 			// Iterates a copy so handlers may bind or unbind during dispatch. Handlers added now
 			// are first called on the next Fire. An exception from a handler stops the remaining
 			// ones.
-			ArrayList evHanderList = (events[eventName] as ArrayList).Clone() as ArrayList;
-			int listLenth = evHanderList.Count;
+			ArrayList evHandlerList = (events[eventName] as ArrayList).Clone() as ArrayList;
+			int listLength = evHandlerList.Count;
 			evt.sender = this;
 
-			for(int i=0; i<listLenth; i++) 
+			for(int i=0; i<listLength; i++) 
 			{
-				handler = evHanderList[i] as EventObjectHandler;
+				handler = evHandlerList[i] as EventObjectHandler;
 
                 handler(evt);
 			}
