@@ -15,7 +15,7 @@ namespace Game.Component.Item
         /// <summary>
         /// 剩余存在时间
         /// </summary>
-        public float liftTime;
+        public float lifeTime;
 
         /// <summary>
         /// X轴飞行速度
@@ -60,7 +60,7 @@ namespace Game.Component.Item
         /// </summary>
         private void Start()
         {
-            liftTime = Random.Range(10, 15);
+            lifeTime = Random.Range(10, 15);
             RandomFly();
 
             soundPlayer = AudioManager.Instance.CreateAudioPlayer();
@@ -116,7 +116,7 @@ namespace Game.Component.Item
                 return;
             }
 
-            if (liftTime <= 0)
+            if (lifeTime <= 0)
             {
                 isDestroy = true;
                 GlobalEventSystem.Fire(new BaseEvent("game.remove_item", itemIndex));
@@ -128,7 +128,7 @@ namespace Game.Component.Item
             }
             else
             {
-                liftTime -= Time.deltaTime;
+                lifeTime -= Time.deltaTime;
             }
 
             //飞行

@@ -14,7 +14,7 @@ namespace Game.Component.Item
         /// <summary>
         /// 剩余存在时间
         /// </summary>
-        public float liftTime;
+        public float lifeTime;
         /// <summary>
         /// 是否已删除
         /// </summary>
@@ -63,7 +63,7 @@ namespace Game.Component.Item
         private void Start()
         {
             // Int overload gives 12 to 17 seconds.
-            liftTime = Random.Range(12, 18);
+            lifeTime = Random.Range(12, 18);
         }
 
         public override void Init(ItemArchiveData archiveData)
@@ -87,14 +87,14 @@ namespace Game.Component.Item
 
             // All removal goes through DestroyCloud, so the rain effect is always freed before the
             // remove event.
-            if (liftTime <= 0)
+            if (lifeTime <= 0)
             {
                 DestroyCloud();
                 return;
             }
             else
             {
-                liftTime -= Time.deltaTime;
+                lifeTime -= Time.deltaTime;
             }
 
             //移动和消失效果
@@ -142,9 +142,9 @@ namespace Game.Component.Item
                 }
             }
             // The last 0.7 s fade the cloud out, with the rain fading at half the cloud's alpha.
-            if (liftTime < 0.7f)
+            if (lifeTime < 0.7f)
             {
-                alpha = liftTime / 0.7f;
+                alpha = lifeTime / 0.7f;
                 SetAlpha(alpha);
                 SetRainEfcParm(alpha / 2);
             }
@@ -204,9 +204,9 @@ namespace Game.Component.Item
 
             clickNum += 1;
             // A second tap shortens the remaining life to the 0.7 s fade.
-            if (clickNum > 1 && liftTime > 0.7f)
+            if (clickNum > 1 && lifeTime > 0.7f)
             {
-                liftTime = 0.7f;
+                lifeTime = 0.7f;
             }
             // Each tap that gets here shows rain, but rain is only spawned on the first.
             ShowRain();
