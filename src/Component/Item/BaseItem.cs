@@ -176,7 +176,7 @@ namespace Game.Component.Item
             }
             this.InitItem();
         }
-        protected float ay;
+        protected float burnTickTime;
         public virtual void StateLateUpdate()
         {
             // Deferred child creation: the countdown runs in late update and creates the child
@@ -1515,10 +1515,10 @@ namespace Game.Component.Item
         /// </summary>
         public virtual void Burn(float time)
         {
-            this.ay += time;
-            if (this.ay > 0.4f)
+            this.burnTickTime += time;
+            if (this.burnTickTime > 0.4f)
             {
-                this.ay = 0;
+                this.burnTickTime = 0;
                 if (this.GetColor().r > 180)
                 {
                     Color32 color = this.GetColor();
@@ -1552,7 +1552,7 @@ namespace Game.Component.Item
         }
         public void StopBurn()
         {
-            this.ay = 0f;
+            this.burnTickTime = 0f;
             this.smokeEfcFlag = 0;
         }
         protected int smokeEfcFlag;
