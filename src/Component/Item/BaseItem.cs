@@ -76,7 +76,7 @@ namespace Game.Component.Item
         public int dragAnimStage;
         protected int zoomState;
         public int zoomStage;
-        protected float zoomFloat;
+        protected float zoomScale;
         public Vector2 difVal = Vector2.zero;
         protected float accSpeed = 30f;
         protected List<ColliderData> itemColls = new List<ColliderData>();
@@ -514,8 +514,8 @@ namespace Game.Component.Item
                     zoomStage = 6;
                     zoomState = 0;
                 }
-                this.zoomFloat = this.data.scale * (1f + this.data.clickScale * this.zoomStage);
-                this.SetScale(new Vector3(zoomFloat, zoomFloat, zoomFloat));
+                this.zoomScale = this.data.scale * (1f + this.data.clickScale * this.zoomStage);
+                this.SetScale(new Vector3(zoomScale, zoomScale, zoomScale));
                 yield return new WaitForFixedUpdate();
             }
         }
@@ -529,8 +529,8 @@ namespace Game.Component.Item
                     zoomStage = 0;
                     zoomState = 0;
                 }
-                this.zoomFloat = this.data.scale * (1f + this.data.clickScale * this.zoomStage);
-                this.SetScale(new Vector3(zoomFloat, zoomFloat, zoomFloat));
+                this.zoomScale = this.data.scale * (1f + this.data.clickScale * this.zoomStage);
+                this.SetScale(new Vector3(zoomScale, zoomScale, zoomScale));
                 yield return new WaitForFixedUpdate();
             }
         }
