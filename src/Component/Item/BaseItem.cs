@@ -608,11 +608,11 @@ namespace Game.Component.Item
             {
                 for (int i = 0; i < this.data.relativeIds.Length; i++)
                 {
-                    List<BaseItem> item = Scene.Instance.GetItemById(this.data.relativeIds[i]);
-                    for (int j = 0; j < item.Count; j++)
+                    List<BaseItem> items = Scene.Instance.GetItemById(this.data.relativeIds[i]);
+                    for (int j = 0; j < items.Count; j++)
                     {
-                        item[j].SetPosition(item[j].transform.position.x, item[j].transform.position.y, this.transform.position.z - this.data.relativePoss[i], false);
-                        item[j].relaParentItemIndex = this.itemIndex;
+                        items[j].SetPosition(items[j].transform.position.x, items[j].transform.position.y, this.transform.position.z - this.data.relativePoss[i], false);
+                        items[j].relaParentItemIndex = this.itemIndex;
                     }
                 }
             }
@@ -636,16 +636,16 @@ namespace Game.Component.Item
                 this.relaItems = new List<RelativeItemData>();
                 for (int i = 0; i < this.data.relativeIds.Length; i++)
                 {
-                    List<BaseItem> item = Scene.Instance.GetItemById(this.data.relativeIds[i]);
-                    for (int j = 0; j < item.Count; j++)
+                    List<BaseItem> items = Scene.Instance.GetItemById(this.data.relativeIds[i]);
+                    for (int j = 0; j < items.Count; j++)
                     {
-                        Transform rilaItemTrans = new GameObject().transform;
-                        rilaItemTrans.SetParent(this.relaTrans);
-                        rilaItemTrans.name = item[j].itemIndex.ToString();
-                        rilaItemTrans.position = item[j].transform.position;
+                        Transform relaItemTrans = new GameObject().transform;
+                        relaItemTrans.SetParent(this.relaTrans);
+                        relaItemTrans.name = items[j].itemIndex.ToString();
+                        relaItemTrans.position = items[j].transform.position;
                         RelativeItemData relaItemData = new RelativeItemData();
-                        relaItemData.item = item[j];
-                        relaItemData.itemPos = rilaItemTrans;
+                        relaItemData.item = items[j];
+                        relaItemData.itemPos = relaItemTrans;
                         this.relaItems.Add(relaItemData);
                     }
                 }
