@@ -304,7 +304,7 @@ namespace Game.Component.Item
                 this.StartCoroutine("StartDragMoveUpAnim");
             }
         }
-        public void ResetAngel()
+        public void ResetAngle()
         {
             this.SetRotation(new Vector3(0, 0, this.CalAngle()));
         }

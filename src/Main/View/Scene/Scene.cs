@@ -561,7 +561,7 @@ namespace Game.Main.View.Scene
                 }
 
                 item.InitRelativeItemsPosition();
-                item.ResetAngel();
+                item.ResetAngle();
                 item.ResetColor();
             }
 
