@@ -16,7 +16,7 @@ namespace Game.Component.Item
         /// <summary>
         /// 动画图集
         /// </summary>
-        public SpriteAssets altas;
+        public SpriteAssets atlas;
 
         public override void Init(ItemArchiveData archiveData)
         {
@@ -27,7 +27,7 @@ namespace Game.Component.Item
             if (!string.IsNullOrEmpty(data.anim))
             {
                 InitSpriteAssets();
-                if (altas == null)
+                if (atlas == null)
                 {
                     Trace.LogError("物件 " + data.id + " 配置错误！");
                 }
@@ -40,7 +40,7 @@ namespace Game.Component.Item
         
         protected void InitSpriteAssets()
         {
-            altas = model.GetComponent<SpriteAssets>();
+            atlas = model.GetComponent<SpriteAssets>();
         }
 
         public override void PlayAnimation(string animName)
@@ -52,9 +52,9 @@ namespace Game.Component.Item
         public Sprite GetSprite(string name)
         {
             // A linear search by exact name; the atlas must be loaded or this throws.
-            for (int i = 0; i < altas.data.sprites.Count; i++)
+            for (int i = 0; i < atlas.data.sprites.Count; i++)
             {
-                Sprite sprite = altas.data.sprites[i];
+                Sprite sprite = atlas.data.sprites[i];
                 if (sprite.name.Equals(name))
                 {
                     return sprite;

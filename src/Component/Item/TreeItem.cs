@@ -32,7 +32,7 @@ namespace Game.Component.Item
       if (burnState == 0)
       {
         // 是否有燃烧效果
-        if (altas.data.sprites.Count == 9)
+        if (atlas.data.sprites.Count == 9)
         {
           burnState = 1;
         }
