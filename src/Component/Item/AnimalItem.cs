@@ -25,8 +25,8 @@ namespace Game.Component.Item
         public override void Init (ItemArchiveData archiveData)
         {
             base.Init(archiveData);
-            // Layer 17 is assigned to the EatArea child by number here.
-            model.Find("EatArea").gameObject.layer = 17;
+            // Layer 17 is assigned to the EatArea child here.
+            model.Find("EatArea").gameObject.layer = LayerConst.EAT_AREA;
 
             if(data.fatNum < 0)
             {

@@ -154,14 +154,14 @@ namespace Game.Component.Item
                 Transform platform = this.model.Find("Platform");
                 if (platform != null)
                 {
-                    platform.gameObject.layer = 12;
+                    platform.gameObject.layer = LayerConst.PLATFORM_CHECK_AREA;
                     int childNum = platform.childCount;
                     if (childNum > 0)
                     {
                         for (int i = 0; i < childNum; i++)
                         {
                             Transform child = platform.GetChild(i);
-                            child.gameObject.layer = 11;
+                            child.gameObject.layer = LayerConst.PLATFORM;
                         }
                     }
                     else
@@ -667,7 +667,7 @@ namespace Game.Component.Item
             if (this.isDrag)
             {
                 tempCollData = null;
-                if (collision.gameObject.layer == 9)
+                if (collision.gameObject.layer == LayerConst.ITEM)
                 {
                     tempCollData = new ColliderData(collision, collision.gameObject.GetComponent<BaseItem>());
                     this.itemColls.Add(tempCollData);
@@ -677,11 +677,11 @@ namespace Game.Component.Item
                         this.CheckDragEvt(tempCollData.item);
                     }
                 }
-                else if (collision.gameObject.layer == 12)
+                else if (collision.gameObject.layer == LayerConst.PLATFORM_CHECK_AREA)
                 {
                     this.platformColls.Add(collision);
                 }
-                else if (collision.gameObject.layer == 17)
+                else if (collision.gameObject.layer == LayerConst.EAT_AREA)
                 {
                     this.eatAreaColls.Add(collision);
                 }
@@ -691,7 +691,7 @@ namespace Game.Component.Item
         {
             if (this.isDrag)
             {
-                if (collision.gameObject.layer == 9)
+                if (collision.gameObject.layer == LayerConst.ITEM)
                 {
                     BaseItem removeItem = this.RemoveItemColl(collision);
                     if (this.data.dragEvts != null)
@@ -719,11 +719,11 @@ namespace Game.Component.Item
                         }
                     }
                 }
-                else if (collision.gameObject.layer == 12)
+                else if (collision.gameObject.layer == LayerConst.PLATFORM_CHECK_AREA)
                 {
                     this.platformColls.Remove(collision);
                 }
-                else if (collision.gameObject.layer == 17)
+                else if (collision.gameObject.layer == LayerConst.EAT_AREA)
                 {
                     this.eatAreaColls.Remove(collision);
                 }
@@ -1062,7 +1062,7 @@ namespace Game.Component.Item
                         {
                             for (int j = 0; j < platformItem.data.placeTypes.Length; j++)
                             {
-                                if (platformItem.isDrag == false && platformItem.data.placeTypes[j] == this.data.type && this.CheckPlace(11, platformColl.transform, true))
+                                if (platformItem.isDrag == false && platformItem.data.placeTypes[j] == this.data.type && this.CheckPlace(LayerConst.PLATFORM, platformColl.transform, true))
                                 {
                                     // The relative offsets are measured from the landing point
                                     // CheckPlace just set, not from the current position.
@@ -1077,7 +1077,7 @@ namespace Game.Component.Item
                         {
                             for (int j = 0; j < platformItem.data.placeIds.Length; j++)
                             {
-                                if (platformItem.isDrag == false && platformItem.data.placeIds[j] == this.data.id && this.CheckPlace(11, platformColl.transform, true))
+                                if (platformItem.isDrag == false && platformItem.data.placeIds[j] == this.data.id && this.CheckPlace(LayerConst.PLATFORM, platformColl.transform, true))
                                 {
                                     platformItem.AddChildItem(this, platformItem.transform.position.x - moveEndPoint.x, platformItem.transform.position.y - moveEndPoint.y, false);
                                     this.isDrop = true;
@@ -1090,7 +1090,7 @@ namespace Game.Component.Item
                 }
                 // Falls back to ground layer 8. If that also fails, the item stays where it was
                 // released and only an error is logged.
-                if (this.CheckPlace(8))
+                if (this.CheckPlace(LayerConst.GROUND))
                 {
                     this.isDrop = true;
                     this.ClearColls();
@@ -1112,7 +1112,7 @@ namespace Game.Component.Item
         }
         public void DropItem()
         {
-            if (this.CheckPlace(8))
+            if (this.CheckPlace(LayerConst.GROUND))
             {
                 if (this.parentItem != null)
                 {
@@ -1163,7 +1163,7 @@ namespace Game.Component.Item
             pos += new Vector3(0, -0.00001f, 0);
             for (int i = 0; i < dirs.Length; i++)
             {
-                RaycastHit2D[] hit2ds = this.CheckGround(dirs[i], pos, 8);
+                RaycastHit2D[] hit2ds = this.CheckGround(dirs[i], pos, LayerConst.GROUND);
                 for (int j = 0; j < hit2ds.Length; j++)
                 {
                     if (hit2ds[j].collider != null)
@@ -1348,7 +1348,7 @@ namespace Game.Component.Item
                     Collider2D coll = colliders[i];
                     if (coll != null)
                     {
-                        if (coll.gameObject.layer == 12)
+                        if (coll.gameObject.layer == LayerConst.PLATFORM_CHECK_AREA)
                         {
                             platformColls.Add(coll);
                         }
