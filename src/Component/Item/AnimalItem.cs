@@ -127,11 +127,11 @@ namespace Game.Component.Item
             if(Singleton<CameraManager>.Instance.InCamera(this.transform.position, 3f))
             {
                 Singleton<AudioManager>.Instance.PlaySound("sound_explode", 0);
-                if(data.type == 8)
+                if(data.type == ItemTypeConst.MIDDLE_ANIM)
                 {
                     Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_2", this.transform.position, 1f);
                 }
-                else if(data.type == 9)
+                else if(data.type == ItemTypeConst.BIG_ANIM)
                 {
                     Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_3", this.transform.position, 1f);
                 }

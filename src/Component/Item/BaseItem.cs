@@ -995,7 +995,7 @@ namespace Game.Component.Item
                     if (item.data.createId == this.data.id)
                     {
                         item.AddChildItem(this, 0, 0, false);
-                        if (data.type == 13)
+                        if (data.type == ItemTypeConst.BONE)
                         {
                             Scene.Instance.CheckBonePutBack();
                         }
@@ -1580,11 +1580,11 @@ namespace Game.Component.Item
         {
             if (this.blinkEfc == null)
             {
-                if (this.data.type == 8)
+                if (this.data.type == ItemTypeConst.MIDDLE_ANIM)
                 {
                     this.blinkEfc = GamePoolManager.Instance.Spawn(PathConst.EFFECT + "efc_blink_2");
                 }
-                else if (this.data.type == 9)
+                else if (this.data.type == ItemTypeConst.BIG_ANIM)
                 {
                     this.blinkEfc = GamePoolManager.Instance.Spawn(PathConst.EFFECT + "efc_blink_3");
                 }

@@ -34,7 +34,7 @@ namespace Game.Component.Item
             base.Init(archiveData);
             efcTrans = model.Find("FireEfc");
             // Only type 11 is the lit fire; other bonfire types start unlit.
-            if (data.type == 11)
+            if (data.type == ItemTypeConst.BONFIRE_2)
             {
                 //点燃火焰
                 ShowFireEfc();
@@ -45,7 +45,7 @@ namespace Game.Component.Item
         {
             // Runs before the base update; each linked child burns a little more every frame while
             // the fire is lit.
-            if (data.type == 11 && childItems != null)
+            if (data.type == ItemTypeConst.BONFIRE_2 && childItems != null)
             {
                 //将关联的可黑化物件点燃
                 for (int i = 0; i < childItems.Count; i++)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Game.Main.Model.Scene;
 using Game.Core;
+using Game.Const;
 
 namespace Game.Component.Item
 {
@@ -37,7 +38,7 @@ namespace Game.Component.Item
 
       // Type 3 starts with the moon up and the sun hidden below; any other type starts with the
       // sun up.
-      if (data.type == 3)
+      if (data.type == ItemTypeConst.MOON)
       {
         sun.localPosition = new Vector3(0, -radius, sun.localPosition.z);
         moon.localPosition = new Vector3(0, radius, moon.localPosition.z);
@@ -103,7 +104,7 @@ namespace Game.Component.Item
           // The collider was turned off in PlayAnim and is turned back on here once the swap ends.
           coll.enabled = true;
 
-          if (data.type == 3)
+          if (data.type == ItemTypeConst.MOON)
             sun.gameObject.SetActive(false);
           else
             moon.gameObject.SetActive(false);
@@ -139,7 +140,7 @@ namespace Game.Component.Item
       moon.gameObject.SetActive(true);
 
       // Type 2 moves the moon, so the scene brightens; otherwise the sun moves and it darkens.
-      if (data.type == 2) 
+      if (data.type == ItemTypeConst.SUN) 
       {
         target1 = moon;
         target2 = sun;
