@@ -1,5 +1,6 @@
 using UnityEngine;
 using Game.Component.Item;
+using Game.Const;
 
 namespace Game.Component
 {
@@ -9,7 +10,7 @@ namespace Game.Component
         {
             BaseItem item = collision.GetComponent<BaseItem>();
             // Script type 6 is TREE. A tree hit by thunder catches fire half the time.
-            if (item != null && item.data.scriptType == 6 && Random.Range(0, 100) < 50)
+            if (item != null && item.data.scriptType == ItemScriptTypeConst.TREE && Random.Range(0, 100) < 50)
             {
                 ((TreeItem)item).StartBurn();
             }

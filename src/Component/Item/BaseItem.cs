@@ -1325,7 +1325,7 @@ namespace Game.Component.Item
                 this.ZoomIn();
                 this.DragMoveUp();
                 this.DragAngleAnim(false);
-                if (this.data.scriptType != 7)
+                if (this.data.scriptType != ItemScriptTypeConst.ANIMAL)
                 {
                     AudioManager.Instance.PlaySound("sound_drag", 0);
                 }
