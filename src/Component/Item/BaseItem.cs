@@ -1373,19 +1373,19 @@ namespace Game.Component.Item
                         {
                             // z = -5 minus dragIndex·0.0001 keeps dragged items in front of the
                             // scene. For dragIndex 3, z = -5.0003.
-                            this.SetPosition(mousePos.x + this.difVal.x, mousePos.y + this.difVal.y, -5f - dragIndex * 0.0001f, true);
+                            this.SetPosition(mousePos.x + this.difVal.x, mousePos.y + this.difVal.y, ZAxisConst.SELECT_ITEM - dragIndex * 0.0001f, true);
                             isCheckParent = true;
                             break;
                         }
                     }
                     if (isCheckParent == false)
                     {
-                        this.SetPosition(mousePos.x + this.difVal.x, mousePos.y + this.difVal.y, -5f - dragIndex * 0.0001f, true);
+                        this.SetPosition(mousePos.x + this.difVal.x, mousePos.y + this.difVal.y, ZAxisConst.SELECT_ITEM - dragIndex * 0.0001f, true);
                     }
                 }
                 else
                 {
-                    this.SetPosition(mousePos.x + this.difVal.x, mousePos.y + this.difVal.y, -5f - dragIndex * 0.0001f, true);
+                    this.SetPosition(mousePos.x + this.difVal.x, mousePos.y + this.difVal.y, ZAxisConst.SELECT_ITEM - dragIndex * 0.0001f, true);
                 }
             }
         }
@@ -1417,7 +1417,7 @@ namespace Game.Component.Item
         {
             if (this.archiveData.layer == 2)
             {
-                this.transform.position = new Vector3(x, y, 15f - this.data.zDistance);
+                this.transform.position = new Vector3(x, y, ZAxisConst.DIS_LAYER - this.data.zDistance);
             }
             else
             {
@@ -1469,13 +1469,13 @@ namespace Game.Component.Item
                 {
                     if (this.archiveData.layer == 1)
                     {
-                        this.transform.position = new Vector3(x, y, 0f - this.data.zDistance);
+                        this.transform.position = new Vector3(x, y, ZAxisConst.FOR_LAYER - this.data.zDistance);
                     }
                     else
                     {
                         if (this.data.zDistance != 0f)
                         {
-                            this.transform.position = new Vector3(x, y, 10f - this.data.zDistance);
+                            this.transform.position = new Vector3(x, y, ZAxisConst.SCENE_LAYER - this.data.zDistance);
                         }
                         else
                         {
