@@ -77,10 +77,9 @@ namespace Game.Component.Item
                 this.SetScale(new Vector3(Mathf.Abs(transform.localScale.x), transform.localScale.y, transform.localScale.z));
                 for(int i = 0; i < childItems.Count; i++)
                 {
-                    BaseItem temp = childItems[i];
                     // Children are turned to the negation of their own current facing, so each one
                     // flips with the parent.
-                    childItems[i].TurnTo(-temp.archiveData.scaleX);
+                    childItems[i].TurnTo(-childItems[i].archiveData.scaleX);
                 }
             }
         }

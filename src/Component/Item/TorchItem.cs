@@ -68,9 +68,8 @@ namespace Game.Component.Item
     public override void MouseDown(Vector2 mousePos)
     {
       isClickEfc = false;
-      Vector2 realPos = mousePos;
       // A zero direction makes RaycastAll a point test at the touch position.
-      RaycastHit2D[] hits = Physics2D.RaycastAll(realPos, Vector2.zero, 25f);
+      RaycastHit2D[] hits = Physics2D.RaycastAll(mousePos, Vector2.zero, 25f);
       foreach (RaycastHit2D hit in hits)
       {
         Collider2D coll2D = hit.collider;
