@@ -85,11 +85,11 @@ namespace Game.Component.Item
 
             Singleton<AudioManager>.Instance.PlaySound("sound_fire_out", 0);
 
-            Transform temp = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + "efc_smoke_1");
-            temp.SetParent(efcTrans);
-            temp.localPosition = Vector3.zero;
-            temp.localScale = Vector3.one;
-            Singleton<GamePoolManager>.Instance.Despawn(temp, 2f);
+            Transform smoke = Singleton<GamePoolManager>.Instance.Spawn(PathConst.EFFECT + "efc_smoke_1");
+            smoke.SetParent(efcTrans);
+            smoke.localPosition = Vector3.zero;
+            smoke.localScale = Vector3.one;
+            Singleton<GamePoolManager>.Instance.Despawn(smoke, 2f);
 
             return;
           }
