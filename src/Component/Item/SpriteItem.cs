@@ -90,7 +90,7 @@ namespace Game.Component.Item
             // Pure white is treated as unset, so a white save leaves the current colour as it is.
             if (archiveData.colorR != 255 || archiveData.colorG != 255 || archiveData.colorB != 255)
             {
-                SetColor(new Color32((byte)archiveData.colorR, (byte)archiveData.colorG, (byte)archiveData.colorB, 255));
+                SetColor(new Color32(archiveData.colorR, archiveData.colorG, archiveData.colorB, 255));
             }
         }
 
