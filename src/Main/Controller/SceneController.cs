@@ -545,7 +545,7 @@ namespace Game.Main.Controller
                 }
                 // Layer mask for items sitting on the wheel. The wheel body uses a different mask
                 // below.
-                hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 524288);
+                hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 1 << LayerConst.WHEEL_ITEM);
                 mouseEventData.isDragWheelItemOut = false;
                 if (hit.collider != null)
                 {
@@ -590,7 +590,7 @@ namespace Game.Main.Controller
                 }
 
                 //点击的是轮子并非物体
-                hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 262144);
+                hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 1 << LayerConst.WHEEL);
                 if (hit.collider != null)
                 {
                     mouseEventData.isClickWheel = true;
@@ -621,7 +621,7 @@ namespace Game.Main.Controller
                     }
 
                     //点击场景中可以拖动的物体
-                    RaycastHit2D[] arr = Physics2D.RaycastAll(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 512);
+                    RaycastHit2D[] arr = Physics2D.RaycastAll(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 1 << LayerConst.ITEM);
                     for (int i = 0; i < arr.Length; i++)
                     {
                         hit = arr[i];
@@ -748,7 +748,7 @@ namespace Game.Main.Controller
                         // item is released and a copy is spawned to drag out. The copy keeps the
                         // original's name, because that name is parsed as the item id when it is
                         // placed.
-                        hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 262144);
+                        hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 1 << LayerConst.WHEEL);
                         if (hit.collider == null)
                         {
                             ItemMouseUp(mouseEventData.selectItem);
@@ -874,7 +874,7 @@ namespace Game.Main.Controller
                     {
                         // A copy only becomes a scene item when it is released off the wheel body.
                         // In every case the temporary copy is destroyed right after.
-                        hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 262144);
+                        hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 1 << LayerConst.WHEEL);
                         if (hit.collider == null)
                         {
                             BaseItem newDragObj = scene.CreateItem(int.Parse(mouseEventData.selectItem.gameObject.name), mouseEventData.selectItem.transform.position);
@@ -924,7 +924,7 @@ namespace Game.Main.Controller
                 {
                     // A non-draggable item fires its release event only if the finger is still
                     // over that same item, so sliding off cancels the tap.
-                    hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 512);
+                    hit = Physics2D.Raycast(GetTouchPos(true, mouseEventData, touch), Vector2.zero, 25f, 1 << LayerConst.ITEM);
                     if (hit.collider != null)
                     {
                         BaseItem script = hit.collider.gameObject.GetComponent<BaseItem>();
