@@ -1051,7 +1051,7 @@ namespace Game.Main.Controller
                         {
                             if (cEvt.triggerType == triggerType)
                             {
-                                if (cEvt.subType == 1)
+                                if (cEvt.subType == GameConst.CLICK_EVT_CHANGE)
                                 {//改变物体
                                     // After a change, script refers to the new item, so later
                                     // events in the same list act on the replacement.
@@ -1074,7 +1074,7 @@ namespace Game.Main.Controller
                                         ((BonfireItem)script).ShowFireEfc();
                                     }
                                 }
-                                else if (cEvt.subType == 2)
+                                else if (cEvt.subType == GameConst.CLICK_EVT_CHANGE_OTHER)
                                 {//改变组
                                     // Subtype 2 changes every item index listed in parma_2 to
                                     // param_1.
@@ -1083,7 +1083,7 @@ namespace Game.Main.Controller
                                         scene.ChangeItem(cEvt.parma_2[j], cEvt.param_1);
                                     }
                                 }
-                                else if (cEvt.subType == 3)
+                                else if (cEvt.subType == GameConst.CLICK_EVT_CREATE)
                                 {//创造物体
                                     // parma_2[0] is the item id to create and parma_2[1] is the
                                     // most copies this item may create. createIndexs counts the
@@ -1102,7 +1102,7 @@ namespace Game.Main.Controller
                                          }
                                     }
                                 }
-                                else if (cEvt.subType == 4)
+                                else if (cEvt.subType == GameConst.CLICK_EVT_SHAKE)
                                 {//震动
                                     // param_1 is passed to Shake as is.
                                     script.Shake(cEvt.param_1);

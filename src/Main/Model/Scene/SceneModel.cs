@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Game.Core;
+using Game.Const;
 using Game.Utils;
 using Game.Manager;
 using SimpleJSON;
@@ -72,11 +73,11 @@ namespace Game.Main.Model.Scene
                 string param = ParseUtil.ReadString(ms);
                 if (eventData.type == 1)
                 {
-                    if (eventData.subType == 1)
+                    if (eventData.subType == GameConst.CLICK_EVT_CHANGE)
                     {
                         eventData.param_1 = int.Parse(param);
                     }
-                    else if (eventData.subType == 2)
+                    else if (eventData.subType == GameConst.CLICK_EVT_CHANGE_OTHER)
                     {
                         // Format "a,b,c|n": ids before the bar go to parma_2 and the number after
                         // it to param_1, e.g. "3,7|2" gives [3,7] and 2. A missing bar throws on
@@ -90,7 +91,7 @@ namespace Game.Main.Model.Scene
                         }
                         eventData.param_1 = int.Parse(arr[1]);
                     }
-                    else if (eventData.subType == 3)
+                    else if (eventData.subType == GameConst.CLICK_EVT_CREATE)
                     {
                         // Needs exactly two comma-separated values; any other count logs an error
                         // and leaves parma_2 null.
@@ -106,14 +107,14 @@ namespace Game.Main.Model.Scene
                             Trace.LogError("事件" + eventData.id + "配置错误！");
                         }
                     }
-                    else if (eventData.subType == 4)
+                    else if (eventData.subType == GameConst.CLICK_EVT_SHAKE)
                     {
                         eventData.param_1 = int.Parse(param);
                     }
                 }
                 else if (eventData.type == 2)
                 {
-                    if (eventData.subType == 1)
+                    if (eventData.subType == GameConst.DRAG_EVT_ANIM)
                     {
                         // Same "a,b|text" layout as type 1 subType 2, but the part after the bar
                         // is kept as the string param_3.
