@@ -815,7 +815,7 @@ namespace Game.Main.Controller
                             isCameraMove = true;
                             isCameraUniformMove = true;
                             clrCameraTouchId = touch.fingerId;
-                            if(mouseEventData.selectItem != null && mouseEventData.selectItem.data.scriptType == 7)
+                            if(mouseEventData.selectItem != null && mouseEventData.selectItem.data.scriptType == ItemScriptTypeConst.ANIMAL)
                             {//拿的是猫或狗
                                 ((AnimalItem)mouseEventData.selectItem).SetAnimSpeed(1 - cameraMoveV / (moveMinXArea / 25) * 2);
                             }
@@ -828,7 +828,7 @@ namespace Game.Main.Controller
                             isCameraMove = true;
                             isCameraUniformMove = true;
                             clrCameraTouchId = touch.fingerId;
-                            if (mouseEventData.selectItem != null && mouseEventData.selectItem.data.scriptType == 7)
+                            if (mouseEventData.selectItem != null && mouseEventData.selectItem.data.scriptType == ItemScriptTypeConst.ANIMAL)
                             {//拿的是猫或狗
                                 ((AnimalItem)mouseEventData.selectItem).SetAnimSpeed(1 + cameraMoveV / (moveMinXArea / 25) * 2); 
                             }
@@ -840,7 +840,7 @@ namespace Game.Main.Controller
                             isCameraMove = false;
                             isCameraUniformMove = false;
                             clrCameraTouchId = -1;
-                            if (mouseEventData.selectItem != null && mouseEventData.selectItem.data.scriptType == 7)
+                            if (mouseEventData.selectItem != null && mouseEventData.selectItem.data.scriptType == ItemScriptTypeConst.ANIMAL)
                             {//拿的是猫或狗
                                 ((AnimalItem)mouseEventData.selectItem).SetAnimSpeed(1);
                             }
@@ -1093,7 +1093,7 @@ namespace Game.Main.Controller
                                         BaseItem newObj = scene.CreateItem(cEvt.parma_2[0], script.transform.position);
                                         if (newObj != null)
                                         {
-                                            if (newObj.data.scriptType == 5)
+                                            if (newObj.data.scriptType == ItemScriptTypeConst.CLOUD)
                                             {
                                                 ((CloudItem)newObj).Fly();
                                                 Singleton<AudioManager>.Instance.PlaySound("sound_drag");
