@@ -1056,20 +1056,20 @@ namespace Game.Main.Controller
                                     // After a change, script refers to the new item, so later
                                     // events in the same list act on the replacement.
                                     script = scene.ChangeItem(script, cEvt.param_1);
-                                    if (script.data.type == 3)
+                                    if (script.data.type == ItemTypeConst.MOON)
                                     {//打开天日环境
                                         scene.SetSunMoonEnvironment(false);
                                         scene.SetStarAlpha(0);
                                     }
-                                    else if (script.data.type == 2)
+                                    else if (script.data.type == ItemTypeConst.SUN)
                                     {//打开黑夜环境
                                         scene.SetSunMoonEnvironment(true);
                                     }
-                                    else if (script.data.type == 10)
+                                    else if (script.data.type == ItemTypeConst.BONFIRE_1)
                                     {//点火
                                         ((BonfireItem)script).HideFireEfc();
                                     }
-                                    else if (script.data.type == 11)
+                                    else if (script.data.type == ItemTypeConst.BONFIRE_2)
                                     {//灭火
                                         ((BonfireItem)script).ShowFireEfc();
                                     }
