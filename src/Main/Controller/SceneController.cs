@@ -102,7 +102,7 @@ namespace Game.Main.Controller
         //轮子是否能进行旋转操作
         private bool dontMoveWl = false;
         private bool isWlMove = false;
-        private bool isWlIntertiaMove = false;
+        private bool isWlInertiaMove = false;
         /// <summary>
         /// Angle in degrees that the wheel chases while a finger drags it. Drag handling keeps it
         /// within 0..360.
@@ -299,7 +299,7 @@ namespace Game.Main.Controller
             //路书运动
             if (!dontMoveWl && isWlMove)
             {
-                if (isWlIntertiaMove)
+                if (isWlInertiaMove)
                 {
                     //轮子固定且没有惯性可旋转时停止旋转
                     //计算下一帧的轮子的V
@@ -605,7 +605,7 @@ namespace Game.Main.Controller
                         // not jump.
                         targetWlRotation = scene.GetWheel().GetWheelRotation();
                         isWlMove = true;
-                        isWlIntertiaMove = false;
+                        isWlInertiaMove = false;
                     }
                 }
                 else
@@ -910,11 +910,11 @@ namespace Game.Main.Controller
                         // with decay, otherwise it keeps chasing its target.
                         if (Mathf.Abs(wlMoveV) > 100f)
                         {
-                            isWlIntertiaMove = true;
+                            isWlInertiaMove = true;
                         }
                         else
                         {
-                            isWlIntertiaMove = false;
+                            isWlInertiaMove = false;
                         }
                         isWlMove = true;
                     }
