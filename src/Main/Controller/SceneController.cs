@@ -1209,11 +1209,11 @@ namespace Game.Main.Controller
                 object[] proj = (object[])evt.Parameters;
                 Trace.Info(((int)proj[0]) + " " + ((int)proj[1]));
                 scene.ChangeItemByIndex((int)proj[0], (int)proj[1]);
-                BaseItem arg2 = scene.GetItem((int)proj[0]);
-                if (arg2 != null)
+                BaseItem item = scene.GetItem((int)proj[0]);
+                if (item != null)
                 {
-                    arg2.GetOverlapAllCollider();
-                    ItemMouseUp(arg2);
+                    item.GetOverlapAllCollider();
+                    ItemMouseUp(item);
                 }
             }
         }
