@@ -1292,10 +1292,10 @@ namespace Game.Main.Controller
             light.intensity = val;
             if (scene != null)
             {
-                float val2 = 1 - ((val - 0.2f) / 0.5f);
-                scene.SetStarAlpha(val2);
-                scene.SetFireLightness(val2);
-                scene.SetSkyColor(1 - val2);
+                float darkness = 1 - ((val - 0.2f) / 0.5f);
+                scene.SetStarAlpha(darkness);
+                scene.SetFireLightness(darkness);
+                scene.SetSkyColor(1 - darkness);
                 // At 0.7 or above, stars are also hidden, not just made transparent.
                 if (val >= 0.7f)
                 {
