@@ -736,9 +736,9 @@ namespace Game.Component.Item
                 EventData eventData = this.data.dragEvts[i];
                 if (eventData.subType == 1)
                 {
-                    for (int j = 0; j < eventData.parma_2.Length; j++)
+                    for (int j = 0; j < eventData.param_2.Length; j++)
                     {
-                        if (collItem.data.id == eventData.parma_2[j])
+                        if (collItem.data.id == eventData.param_2[j])
                         {
                             this.PlayAnimation(eventData.param_3, true);
                             return true;

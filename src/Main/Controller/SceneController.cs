@@ -1076,21 +1076,21 @@ namespace Game.Main.Controller
                                 }
                                 else if (cEvt.subType == GameConst.CLICK_EVT_CHANGE_OTHER)
                                 {//改变组
-                                    // Subtype 2 changes every item index listed in parma_2 to
+                                    // Subtype 2 changes every item index listed in param_2 to
                                     // param_1.
-                                    for (int j = 0; j < cEvt.parma_2.Length; j++)
+                                    for (int j = 0; j < cEvt.param_2.Length; j++)
                                     {
-                                        scene.ChangeItem(cEvt.parma_2[j], cEvt.param_1);
+                                        scene.ChangeItem(cEvt.param_2[j], cEvt.param_1);
                                     }
                                 }
                                 else if (cEvt.subType == GameConst.CLICK_EVT_CREATE)
                                 {//创造物体
-                                    // parma_2[0] is the item id to create and parma_2[1] is the
+                                    // param_2[0] is the item id to create and param_2[1] is the
                                     // most copies this item may create. createIndexs counts the
                                     // copies already made.
-                                    if (script.createIndexs.Count < cEvt.parma_2[1])
+                                    if (script.createIndexs.Count < cEvt.param_2[1])
                                     {
-                                        BaseItem newObj = scene.CreateItem(cEvt.parma_2[0], script.transform.position);
+                                        BaseItem newObj = scene.CreateItem(cEvt.param_2[0], script.transform.position);
                                         if (newObj != null)
                                         {
                                             if (newObj.data.scriptType == ItemScriptTypeConst.CLOUD)

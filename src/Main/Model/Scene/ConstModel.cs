@@ -24,7 +24,7 @@ namespace Game.Main.Model.Scene {
 		// 触发或结束evt类型
 		public byte triggerType;
 		public int param_1;
-		public int[] parma_2;
+		public int[] param_2;
 		public string param_3;
 	}
     /// <summary>

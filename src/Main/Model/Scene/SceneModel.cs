@@ -79,28 +79,28 @@ namespace Game.Main.Model.Scene
                     }
                     else if (eventData.subType == GameConst.CLICK_EVT_CHANGE_OTHER)
                     {
-                        // Format "a,b,c|n": ids before the bar go to parma_2 and the number after
+                        // Format "a,b,c|n": ids before the bar go to param_2 and the number after
                         // it to param_1, e.g. "3,7|2" gives [3,7] and 2. A missing bar throws on
                         // arr[1].
                         string[] arr = param.Split('|');
                         string[] arr1 = arr[0].Split(',');
-                        eventData.parma_2 = new int[arr1.Length];
-                        for (int j = 0; j < eventData.parma_2.Length; j++)
+                        eventData.param_2 = new int[arr1.Length];
+                        for (int j = 0; j < eventData.param_2.Length; j++)
                         {
-                            eventData.parma_2[j] = int.Parse(arr1[j]);
+                            eventData.param_2[j] = int.Parse(arr1[j]);
                         }
                         eventData.param_1 = int.Parse(arr[1]);
                     }
                     else if (eventData.subType == GameConst.CLICK_EVT_CREATE)
                     {
                         // Needs exactly two comma-separated values; any other count logs an error
-                        // and leaves parma_2 null.
+                        // and leaves param_2 null.
                         string[] arr = param.Split(',');
                         if (arr.Length == 2)
                         {
-                            eventData.parma_2 = new int[2];
-                            eventData.parma_2[0] = int.Parse(arr[0]);
-                            eventData.parma_2[1] = int.Parse(arr[1]);
+                            eventData.param_2 = new int[2];
+                            eventData.param_2[0] = int.Parse(arr[0]);
+                            eventData.param_2[1] = int.Parse(arr[1]);
                         }
                         else
                         {
@@ -120,10 +120,10 @@ namespace Game.Main.Model.Scene
                         // is kept as the string param_3.
                         string[] arr = param.Split('|');
                         string[] arr1 = arr[0].Split(',');
-                        eventData.parma_2 = new int[arr1.Length];
-                        for (int j = 0; j < eventData.parma_2.Length; j++)
+                        eventData.param_2 = new int[arr1.Length];
+                        for (int j = 0; j < eventData.param_2.Length; j++)
                         {
-                            eventData.parma_2[j] = int.Parse(arr1[j]);
+                            eventData.param_2[j] = int.Parse(arr1[j]);
                         }
                         eventData.param_3 = arr[1];
                     }

@@ -417,7 +417,7 @@ namespace Game.Main.View.Scene
                 {
                     EventData eventData = data.clickEvts[i];
                     // Click events of type 1 with subType 1 or 2 spawn param_1, and subType 3
-                    // spawns the first entry of parma_2. All of these models must be preloaded for
+                    // spawns the first entry of param_2. All of these models must be preloaded for
                     // CreateItem to succeed later.
                     if (eventData.type == 1)
                     {
@@ -427,7 +427,7 @@ namespace Game.Main.View.Scene
                         }
                         else if (eventData.subType == 3)
                         {
-                            AddModelLoader(null, eventData.parma_2[0]);
+                            AddModelLoader(null, eventData.param_2[0]);
                         }
                     }
                 }
