@@ -260,56 +260,56 @@ namespace Game.Main.Model.Scene
 			itemConfig = new ItemData[itemCount];
 			for (int i = 0; i < itemCount; i++)
 			{
-				ItemData temdData = new ItemData();
-				temdData.id = ParseUtil.ReadInt32(ms);
-				temdData.type = ParseUtil.ReadByte(ms);
-				temdData.layer = ParseUtil.ReadByte(ms);
-				temdData.name = ParseUtil.ReadString(ms);
-				temdData.model = ParseUtil.ReadString(ms);
-				temdData.scriptType = ParseUtil.ReadByte(ms);
-				temdData.canDrag = ParseUtil.ReadBool(ms);
-				temdData.dragX = ParseUtil.ReadFloat32(ms);
-				temdData.dragY = ParseUtil.ReadFloat32(ms);
-				temdData.normalAngle = ParseUtil.ReadInt32(ms);
-				temdData.parentAngleIds = ParseUtil.ReadInt32Array(ms);
-				temdData.parentAngles = ParseUtil.ReadInt32Array(ms);
-				temdData.dragAngle = ParseUtil.ReadInt32(ms);
-				temdData.dragAngleDir = ParseUtil.ReadBool(ms);
+				ItemData itemData = new ItemData();
+				itemData.id = ParseUtil.ReadInt32(ms);
+				itemData.type = ParseUtil.ReadByte(ms);
+				itemData.layer = ParseUtil.ReadByte(ms);
+				itemData.name = ParseUtil.ReadString(ms);
+				itemData.model = ParseUtil.ReadString(ms);
+				itemData.scriptType = ParseUtil.ReadByte(ms);
+				itemData.canDrag = ParseUtil.ReadBool(ms);
+				itemData.dragX = ParseUtil.ReadFloat32(ms);
+				itemData.dragY = ParseUtil.ReadFloat32(ms);
+				itemData.normalAngle = ParseUtil.ReadInt32(ms);
+				itemData.parentAngleIds = ParseUtil.ReadInt32Array(ms);
+				itemData.parentAngles = ParseUtil.ReadInt32Array(ms);
+				itemData.dragAngle = ParseUtil.ReadInt32(ms);
+				itemData.dragAngleDir = ParseUtil.ReadBool(ms);
 				// Event id lists are stored as comma strings; GetIdArr turns "0" or empty into
 				// null.
-				temdData.dragEvtIds = GetIdArr(ParseUtil.ReadString(ms));
-				temdData.skin = ParseUtil.ReadString(ms);
-				temdData.anim = ParseUtil.ReadString(ms);
-				temdData.hadClickEvt = ParseUtil.ReadBool(ms);
-				temdData.clickSound = ParseUtil.ReadStringArray(ms);
-				temdData.soundType = ParseUtil.ReadByte(ms);
-				temdData.clickEfc = ParseUtil.ReadString(ms);
-				temdData.clickEvtIds = GetIdArr(ParseUtil.ReadString(ms));
-				temdData.scale = ParseUtil.ReadFloat32(ms);
-				temdData.scaleX = ParseUtil.ReadInt16(ms);
-				temdData.placeTypes = ParseUtil.ReadInt32Array(ms);
-				temdData.placeLayer = ParseUtil.ReadByte(ms);
-				temdData.placeDist = ParseUtil.ReadFloat32(ms);
-				temdData.placeIds = ParseUtil.ReadInt32Array(ms);
-				temdData.destroyTypes = ParseUtil.ReadInt32Array(ms);
+				itemData.dragEvtIds = GetIdArr(ParseUtil.ReadString(ms));
+				itemData.skin = ParseUtil.ReadString(ms);
+				itemData.anim = ParseUtil.ReadString(ms);
+				itemData.hadClickEvt = ParseUtil.ReadBool(ms);
+				itemData.clickSound = ParseUtil.ReadStringArray(ms);
+				itemData.soundType = ParseUtil.ReadByte(ms);
+				itemData.clickEfc = ParseUtil.ReadString(ms);
+				itemData.clickEvtIds = GetIdArr(ParseUtil.ReadString(ms));
+				itemData.scale = ParseUtil.ReadFloat32(ms);
+				itemData.scaleX = ParseUtil.ReadInt16(ms);
+				itemData.placeTypes = ParseUtil.ReadInt32Array(ms);
+				itemData.placeLayer = ParseUtil.ReadByte(ms);
+				itemData.placeDist = ParseUtil.ReadFloat32(ms);
+				itemData.placeIds = ParseUtil.ReadInt32Array(ms);
+				itemData.destroyTypes = ParseUtil.ReadInt32Array(ms);
 				// Optional "id,layer" pair; empty leaves createId and createLayer at their
 				// defaults.
 				string createInfo = ParseUtil.ReadString(ms);
 				if (!string.IsNullOrEmpty(createInfo))
 				{
 					string[] arr= createInfo.Split(',');
-					temdData.createId = int.Parse(arr[0]);
-					temdData.createLayer = byte.Parse(arr[1]);
+					itemData.createId = int.Parse(arr[0]);
+					itemData.createLayer = byte.Parse(arr[1]);
 				}
-				temdData.putback = ParseUtil.ReadBool(ms);
-				temdData.zDistance = ParseUtil.ReadFloat32(ms);
-				temdData.eatTypes = ParseUtil.ReadInt32Array(ms);
-				temdData.fatNum = ParseUtil.ReadInt32(ms);
-				temdData.fatId = ParseUtil.ReadInt32(ms);
-				temdData.relativeIds = ParseUtil.ReadInt32Array(ms);
-				temdData.relativePoss = ParseUtil.ReadFloat32Array(ms);
-				temdData.changeIds = ParseUtil.ReadInt32Array(ms);
-				itemConfig[i] = temdData;
+				itemData.putback = ParseUtil.ReadBool(ms);
+				itemData.zDistance = ParseUtil.ReadFloat32(ms);
+				itemData.eatTypes = ParseUtil.ReadInt32Array(ms);
+				itemData.fatNum = ParseUtil.ReadInt32(ms);
+				itemData.fatId = ParseUtil.ReadInt32(ms);
+				itemData.relativeIds = ParseUtil.ReadInt32Array(ms);
+				itemData.relativePoss = ParseUtil.ReadFloat32Array(ms);
+				itemData.changeIds = ParseUtil.ReadInt32Array(ms);
+				itemConfig[i] = itemData;
 			}
 		}
 
