@@ -77,7 +77,7 @@ namespace Game.Main.Model.Scene {
 						}
 
 						// 用来判断是横向与纵向节点
-						float tmpStraightCost = this.straightCost;
+						float stepCost = this.straightCost;
 
 						// 判断是否为障碍物（或两侧都不可走），障碍物储存评分为max
 						if (!testNode.moveable || !grid.GetNode(currentNode.x, testNode.y).moveable && !grid.GetNode(testNode.x, currentNode.y).moveable) {
@@ -88,9 +88,9 @@ namespace Game.Main.Model.Scene {
 
 						// 如果不是横向或纵向的就是斜向的
 						if (currentNode.x != testNode.x && currentNode.y != testNode.y) {
-							tmpStraightCost = this.diagCost;
+							stepCost = this.diagCost;
 						}
-						float g = currentNode.g + tmpStraightCost * testNode.cost;
+						float g = currentNode.g + stepCost * testNode.cost;
 						float h = Diagonal(testNode);
 						float f = g + h;
 
