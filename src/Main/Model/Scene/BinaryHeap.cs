@@ -55,32 +55,32 @@ namespace Game.Main.Model.Scene {
 			int num = data.Count;
 			if (num > 1) {
 				// 把最后一个node插入到第一个
-				Node node1 = PopData();
+				Node lastNode = PopData();
 				// The last node moves to the root and then sinks; the removal at slot 0 and this
 				// insert shift the whole list, so a pop costs O(n) and not O(log n).
-				data.Insert(0, node1);
+				data.Insert(0, lastNode);
 
 				// 下沉
 				int index = 0;
-				int index1 = ((index + 1) << 1) - 1;
-				while (index1 < num) {
-					int index2;
-					if (index1 + 1 == num) {
+				int childIndex = ((index + 1) << 1) - 1;
+				while (childIndex < num) {
+					int minChildIndex;
+					if (childIndex + 1 == num) {
 						// 正好是最后一个了
-						index2 = index1;
+						minChildIndex = childIndex;
 					} else {
 						// 判断谁更小可以上浮
-						index2 = CompareTwoNodes(data[index1], data[index1 + 1]) ? index1 : index1 + 1;
+						minChildIndex = CompareTwoNodes(data[childIndex], data[childIndex + 1]) ? childIndex : childIndex + 1;
 					}
 					// A strict comparison means equal f values stop the sink, so ties keep their
 					// current order.
-					if (CompareTwoNodes(data[index2], node1)) {
+					if (CompareTwoNodes(data[minChildIndex], lastNode)) {
 						// 交换位置
-						Node tmpNode = data[index2];
-						data[index2] = node1;
+						Node tmpNode = data[minChildIndex];
+						data[minChildIndex] = lastNode;
 						data[index] = tmpNode;
-						index = index2;
-						index1 = ((index + 1) << 1) - 1;
+						index = minChildIndex;
+						childIndex = ((index + 1) << 1) - 1;
 					} else {
 						break;
 					}
