@@ -721,67 +721,67 @@ namespace Game.Main.View.Scene
 
             // scriptType chooses the behaviour component. Any value not listed falls back to the
             // plain BaseItem.
-            if (data.scriptType == 1)
+            if (data.scriptType == ItemScriptTypeConst.SPINE)
             {
                 script = trans.gameObject.AddComponent<SpineItem>();
             }
-            else if (data.scriptType == 2)
+            else if (data.scriptType == ItemScriptTypeConst.SPRITE)
             {
                 script = trans.gameObject.AddComponent<SpriteItem>();
             }
-            else if (data.scriptType == 3)
+            else if (data.scriptType == ItemScriptTypeConst.SUN_MOON)
             {
                 script = trans.gameObject.AddComponent<SunMoonItem>();
             }
-            else if (data.scriptType == 4)
+            else if (data.scriptType == ItemScriptTypeConst.BEE)
             {
                 script = trans.gameObject.AddComponent<BeeItem>();
             }
-            else if (data.scriptType == 5)
+            else if (data.scriptType == ItemScriptTypeConst.CLOUD)
             {
                 script = trans.gameObject.AddComponent<CloudItem>();
             }
-            else if (data.scriptType == 6)
+            else if (data.scriptType == ItemScriptTypeConst.TREE)
             {
                 script = trans.gameObject.AddComponent<TreeItem>();
             }
-            else if (data.scriptType == 7)
+            else if (data.scriptType == ItemScriptTypeConst.ANIMAL)
             {
                 script = trans.gameObject.AddComponent<AnimalItem>();
             }
-            else if (data.scriptType == 8)
+            else if (data.scriptType == ItemScriptTypeConst.STAR)
             {
                 script = trans.gameObject.AddComponent<StarItem>();
             }
-            else if (data.scriptType == 9)
+            else if (data.scriptType == ItemScriptTypeConst.BONFIRE)
             {
                 script = trans.gameObject.AddComponent<BonfireItem>();
             }
-            else if (data.scriptType == 10)
+            else if (data.scriptType == ItemScriptTypeConst.TORCH)
             {
                 script = trans.gameObject.AddComponent<TorchItem>();
             }
-            else if (data.scriptType == 11)
+            else if (data.scriptType == ItemScriptTypeConst.MEAT)
             {
                 script = trans.gameObject.AddComponent<MeatItem>();
             }
-            else if (data.scriptType == 12)
+            else if (data.scriptType == ItemScriptTypeConst.TREE_HOLE)
             {
                 script = trans.gameObject.AddComponent<TreeHoleItem>();
             }
-            else if (data.scriptType == 13)
+            else if (data.scriptType == ItemScriptTypeConst.WOOD)
             {
                 script = trans.gameObject.AddComponent<WoodItem>();
             }
-            else if (data.scriptType == 14)
+            else if (data.scriptType == ItemScriptTypeConst.MOUNTAIN_ROCK)
             {
                 script = trans.gameObject.AddComponent<MountainRockItem>();
             }
-            else if (data.scriptType == 15)
+            else if (data.scriptType == ItemScriptTypeConst.ICE)
             {
                 script = trans.gameObject.AddComponent<IceItem>();
             }
-            else if (data.scriptType == 16)
+            else if (data.scriptType == ItemScriptTypeConst.BIRD_NEST)
             {
                 script = trans.gameObject.AddComponent<BirdNestItem>();
             }
@@ -800,16 +800,16 @@ namespace Game.Main.View.Scene
 
             // Only the latest sun/moon and star item of each kind is kept. The bonfires list
             // collects every one, for SetFireLightness.
-            if (data.scriptType == 3)
+            if (data.scriptType == ItemScriptTypeConst.SUN_MOON)
             {
                 sunMoon = (SunMoonItem)script;
                 sunMoon.InitBorder(map.distLayerWidth);
             }
-            else if (data.scriptType == 8)
+            else if (data.scriptType == ItemScriptTypeConst.STAR)
             {
                 star = (StarItem)script;
             }
-            else if (data.scriptType == 9)
+            else if (data.scriptType == ItemScriptTypeConst.BONFIRE)
             {
                 bonfires.Add((BonfireItem)script);
             }
@@ -836,7 +836,7 @@ namespace Game.Main.View.Scene
         /// </summary>
         private void CheckAnimalAmount(BaseItem script)
         {
-            if (script.data.scriptType == 7)
+            if (script.data.scriptType == ItemScriptTypeConst.ANIMAL)
             {
                 this.animals.Add(script);
                 if (animals.Count > 28)
@@ -949,7 +949,7 @@ namespace Game.Main.View.Scene
                     // Candidates are only gathered on frames where the timer has run out. The
                     // timer is only reset when at least one animal is visible, so it keeps
                     // checking each frame until one is.
-                    if (blinkTime < 0 && tempItem.data.scriptType == 7 && cameraManager.InCamera(tempItem.transform.position, 1f))
+                    if (blinkTime < 0 && tempItem.data.scriptType == ItemScriptTypeConst.ANIMAL && cameraManager.InCamera(tempItem.transform.position, 1f))
                     {
                         blinkIds.Add(i);
                     }
@@ -1468,7 +1468,7 @@ namespace Game.Main.View.Scene
             {
                 if (item.data.type != 3 && item.data.type != 2)
                 {
-                    if (item.data.scriptType == 2)
+                    if (item.data.scriptType == ItemScriptTypeConst.SPRITE)
                     {
                         // For scriptType 2 only the animation is played, with no skin change.
                         item.PlayAnimation(data.anim);
