@@ -567,12 +567,12 @@ namespace Game.Main.View.Scene
 
             if (sunMoon != null)
             {
-                if (sunMoon.data.type == 2)
+                if (sunMoon.data.type == ItemTypeConst.SUN)
                 {
                     SetSunMoonEnvironment(true);
                     clr.ChangeLight(0.7f);
                 }
-                else if (sunMoon.data.type == 3)
+                else if (sunMoon.data.type == ItemTypeConst.MOON)
                 {
                     SetSunMoonEnvironment(false);
                     clr.ChangeLight(0.2f);
@@ -906,7 +906,7 @@ namespace Game.Main.View.Scene
                 }
                 else
                 {
-                    if (sunMoon.data.type == 2)
+                    if (sunMoon.data.type == ItemTypeConst.SUN)
                     {
                         audioManager.UpdateSceneMusic(cameraManager.GetCameraPosition().x, 0);
                     }
@@ -1326,7 +1326,7 @@ namespace Game.Main.View.Scene
         /// </summary>
         public void DropAllBones()
         {
-            List<BaseItem> bones = GetItemByType(13);
+            List<BaseItem> bones = GetItemByType(ItemTypeConst.BONE);
             bool hasBone = false;
             for (int i = 0; i < bones.Count; i++)
             {
@@ -1349,7 +1349,7 @@ namespace Game.Main.View.Scene
         /// </summary>
         public void CheckBonePutBack()
         {
-            List<BaseItem> bones = GetItemByType(13);
+            List<BaseItem> bones = GetItemByType(ItemTypeConst.BONE);
             bool isFull = true;
             for (int i = 0; i < bones.Count; i++)
             {
@@ -1466,7 +1466,7 @@ namespace Game.Main.View.Scene
             ItemData data = model.GetItemData(changeItemId, true);
             if (item.data.model.Equals(data.model))
             {
-                if (item.data.type != 3 && item.data.type != 2)
+                if (item.data.type != ItemTypeConst.MOON && item.data.type != ItemTypeConst.SUN)
                 {
                     if (item.data.scriptType == ItemScriptTypeConst.SPRITE)
                     {
