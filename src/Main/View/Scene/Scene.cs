@@ -649,7 +649,7 @@ namespace Game.Main.View.Scene
                 behaviour = thunderEfc.gameObject.AddComponent<ThunderBehaviour>();
             }
             // Puts the thunder object on layer 16, apart from the items, which use layer 9.
-            thunderEfc.gameObject.layer = 16;
+            thunderEfc.gameObject.layer = LayerConst.THUNDER;
 
             Singleton<GamePoolManager>.Instance.Despawn(thunderEfc, 0.5f);
         }
@@ -794,7 +794,7 @@ namespace Game.Main.View.Scene
             SetItemParent(script);
             // Layer 9 is the layer for all scene items, kept apart from effects such as thunder on
             // layer 16.
-            trans.gameObject.layer = 9;
+            trans.gameObject.layer = LayerConst.ITEM;
             script.SetScale(new Vector3(data.scale, data.scale, data.scale));
             script.SetPosition(archiveData.x, archiveData.y, archiveData.y, false);
 
