@@ -194,9 +194,9 @@ namespace Game.Main.View.Scene
             {
                 // Layer numbers used throughout: 0 is the scene layer, 1 is the foreground and 2
                 // is the distant layer. SetItemParent maps them back to the same transforms.
-                AddItemModelLoader(map.sceneLayerItem, 0);
-                AddItemModelLoader(map.distLayerItem, 2);
-                AddItemModelLoader(map.foreLayerItem, 1);
+                AddItemModelLoader(map.sceneLayerItem, GameConst.LAYER_SCENE);
+                AddItemModelLoader(map.distLayerItem, GameConst.LAYER_DIST);
+                AddItemModelLoader(map.foreLayerItem, GameConst.LAYER_FORE);
             }
 
             for (int i = 0; i < model.origamiConfig.Length; i++)
@@ -862,15 +862,15 @@ namespace Game.Main.View.Scene
 
         public void SetItemParent(BaseItem item)
         {
-            if (item.archiveData.layer == 0)
+            if (item.archiveData.layer == GameConst.LAYER_SCENE)
             {
                 item.transform.SetParent(map.sceneLayerItem);
             }
-            else if (item.archiveData.layer == 1)
+            else if (item.archiveData.layer == GameConst.LAYER_FORE)
             {
                 item.transform.SetParent(map.foreLayerItem);
             }
-            else if (item.archiveData.layer == 2)
+            else if (item.archiveData.layer == GameConst.LAYER_DIST)
             {
                 item.transform.SetParent(map.distLayerItem);
             }
