@@ -421,11 +421,11 @@ namespace Game.Main.View.Scene
                     // CreateItem to succeed later.
                     if (eventData.type == 1)
                     {
-                        if (eventData.subType == 1 || eventData.subType == 2)
+                        if (eventData.subType == GameConst.CLICK_EVT_CHANGE || eventData.subType == GameConst.CLICK_EVT_CHANGE_OTHER)
                         {
                             AddModelLoader(null, eventData.param_1);
                         }
-                        else if (eventData.subType == 3)
+                        else if (eventData.subType == GameConst.CLICK_EVT_CREATE)
                         {
                             AddModelLoader(null, eventData.param_2[0]);
                         }
