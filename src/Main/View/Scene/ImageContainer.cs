@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.Core;
 using Game.Core.Loader;
+using Game.Const;
 
 namespace Game.Main.View.Scene
 {
@@ -45,7 +46,7 @@ namespace Game.Main.View.Scene
         /// <summary>
         /// 层数
         /// </summary>
-        private int layer = 5;
+        private int layer = LayerConst.UI;
         /// <summary>
         /// 颜色
         /// </summary>
@@ -64,7 +65,7 @@ namespace Game.Main.View.Scene
             }
         }
 
-        public ImageContainer(string path, string resourceName, Transform transform = null, string spriteName = "", int layer = 5)
+        public ImageContainer(string path, string resourceName, Transform transform = null, string spriteName = "", int layer = LayerConst.UI)
         {
             this.path = path;
             this.resourceName = resourceName;
@@ -125,7 +126,7 @@ namespace Game.Main.View.Scene
         /// <summary>
         /// 刷新图片
         /// </summary>
-        public void SetImage(string path, string resourceName, string spriteName = "", int layer = 5)
+        public void SetImage(string path, string resourceName, string spriteName = "", int layer = LayerConst.UI)
         {
             // Same sprite already requested: fire the callback at once and skip reloading.
             if(this.path == path && this.resourceName == resourceName && this.spriteName == spriteName)

@@ -214,7 +214,7 @@ namespace Game.Main.View.Scene
 					pageItems[i].transform.localScale = origamiItemTrans.localScale;
 
 					pageItems[i].completeAction = OnImageLoadComplete;
-					pageItems[i].SetImage(PathConst.UI + "origamiview/" + origamiItemTrans.name, origamiItemTrans.name, string.Empty, 5);
+					pageItems[i].SetImage(PathConst.UI + "origamiview/" + origamiItemTrans.name, origamiItemTrans.name, string.Empty, LayerConst.UI);
 
 					// The slot is renamed to the bare id only when collected, so a click on an
 					// uncollected item fails int.TryParse in OnPageItemClick and does nothing.
