@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Core;
+using Game.Const;
 using Game.Manager;
 using Game.Core.Loader;
 using Game.Main.Event;
@@ -497,7 +498,7 @@ namespace Game.Main.View.Scene
         {
             if (wheel != null)
             {
-                wheel.position = new Vector3(x, 1, -4);
+                wheel.position = new Vector3(x, 1, ZAxisConst.WHEEL);
             }
         }
         /// <summary>
