@@ -263,7 +263,7 @@ namespace Game.Main.View.Scene
         /// </summary>
         public void CalOriginPos()
         {
-            originPos = (Vector2)Camera.main.WorldToScreenPoint(content.position);
+            originPos = Camera.main.WorldToScreenPoint(content.position);
         }
         /// <summary>
         /// 计算目标位置和原点位置的夹角值，以向右为0度，逆时针计算
