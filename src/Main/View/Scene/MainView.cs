@@ -53,19 +53,19 @@ namespace Game.Main.View.Scene
 			UIEventSystem.Get(btnStart).AddEventListener(EventTriggerType.PointerDown, OnBtnStartDown);
 			UIEventSystem.Get(btnStart).AddEventListener(EventTriggerType.PointerUp, OnBtnStartUp);
 			UIEventSystem.Get(btnStart).AddEventListener(EventTriggerType.PointerExit, OnBtnStartExit);
-			Transform trans0 = GetChild("LOGO");
+			Transform logo = GetChild("LOGO");
 			// Narrower aspect ratios get a smaller logo so it fits.
 			if(CameraManager.Instance.whScale < 1.6f)
 			{
-				trans0.localScale = new Vector3(0.46f, 0.46f, 1f);
+				logo.localScale = new Vector3(0.46f, 0.46f, 1f);
 			}
 			// The first 6 children of "LOGO" must be the letters that wobble in turn.
 			logoChars = new Transform[6];
 			for(int i = 0; i < logoChars.Length; i++)
 			{
-				logoChars[i] = trans0.GetChild(i);
+				logoChars[i] = logo.GetChild(i);
 			}
-			logoTorriRia = trans0.Find("TORRIRIA");
+			logoTorriRia = logo.Find("TORRIRIA");
 			btnReset = GetChild("BtnReset").gameObject;
 			btnResetBG = GetChild("BtnReset/BG").GetComponent<Image>();
 			UIEventSystem.Get(btnReset).AddEventListener(EventTriggerType.PointerDown, OnBtnResetDown);
