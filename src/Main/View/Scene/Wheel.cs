@@ -168,19 +168,19 @@ namespace Game.Main.View.Scene
         {
             for (int i = 0; i < itemData.Length; i++)
             {
-                WheelItemData tmp = itemData[i];
+                WheelItemData data = itemData[i];
                 // The sprite object's name holds the item id, as set by SetWheelItem. A name that
                 // is not numeric makes int.Parse throw.
-                int id = int.Parse(tmp.sprite.gameObject.name);
+                int id = int.Parse(data.sprite.gameObject.name);
                 if (model.origamiData.Contains(id))
                 {
-                    tmp.sprite.color = new Color(1, 1, 1, 1);
-                    tmp.script.isExist = true;
+                    data.sprite.color = new Color(1, 1, 1, 1);
+                    data.script.isExist = true;
                 }
                 else
                 {
-                    tmp.sprite.color = new Color(0, 0, 0, 0.39f);
-                    tmp.script.isExist = false;
+                    data.sprite.color = new Color(0, 0, 0, 0.39f);
+                    data.script.isExist = false;
                 }
             }
         }
@@ -372,12 +372,12 @@ namespace Game.Main.View.Scene
             {
                 // The new item is one config step past the neighbour on the +1 side. This keeps
                 // the eight slots a continuous run of the config list.
-                int temp = index + 1;
-                if (temp > itemIndexs.Length - 1)
+                int neighbour = index + 1;
+                if (neighbour > itemIndexs.Length - 1)
                 {
-                    temp = 0;
+                    neighbour = 0;
                 }
-                newIndex = itemIndexs[temp] + 1;
+                newIndex = itemIndexs[neighbour] + 1;
                 if (newIndex >= model.origamiConfig.Length)
                 {
                     newIndex = 0;
@@ -388,12 +388,12 @@ namespace Game.Main.View.Scene
             {
                 // The new item is one config step before the neighbour on the -1 side, wrapping to
                 // the last config.
-                int temp = index - 1;
-                if (temp < 0)
+                int neighbour = index - 1;
+                if (neighbour < 0)
                 {
-                    temp = itemIndexs.Length + temp;
+                    neighbour = itemIndexs.Length + neighbour;
                 }
-                newIndex = itemIndexs[temp] - 1;
+                newIndex = itemIndexs[neighbour] - 1;
                 if (newIndex < 0)
                 {
                     newIndex = model.origamiConfig.Length - 1;
