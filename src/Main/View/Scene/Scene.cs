@@ -1106,24 +1106,24 @@ namespace Game.Main.View.Scene
 
             for (int i = 0; i < item.childItems.Count; i++)
             {
-                BaseItem temp = item.childItems[i];
+                BaseItem child = item.childItems[i];
                 if(isMove)
                 {
                     // If the child's saved parent scale matches the parent's current scaleX, the X
                     // offset is applied as stored. If the parent has since flipped, the offset is
                     // mirrored. Example: parent end X 10 with parentRelX 2 gives 8 unflipped and
                     // 12 flipped.
-                    if(temp.parentScaleX == itemArchiveData.scaleX)
+                    if(child.parentScaleX == itemArchiveData.scaleX)
                     {
-                        temp.moveEndPoint.x = item.moveEndPoint.x - temp.parentRelX;
+                        child.moveEndPoint.x = item.moveEndPoint.x - child.parentRelX;
                     }
                     else
                     {
-                        temp.moveEndPoint.x = item.moveEndPoint.x + temp.parentRelX;
+                        child.moveEndPoint.x = item.moveEndPoint.x + child.parentRelX;
                     }
-                    temp.moveEndPoint.y = item.moveEndPoint.y - temp.parentRelY;
+                    child.moveEndPoint.y = item.moveEndPoint.y - child.parentRelY;
                 }
-                UpdateMapArchivePosition(temp, isMove);
+                UpdateMapArchivePosition(child, isMove);
             }
         }
 
