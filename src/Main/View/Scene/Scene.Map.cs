@@ -322,11 +322,11 @@ namespace Game.Main.View.Scene
 		{
 			if(distLayerSprites != null)
 			{
-				float x = (170f + val * 85f) / 255f;
-				float y = (125f + val * 130f) / 255f;
+				float red = (170f + val * 85f) / 255f;
+				float greenBlue = (125f + val * 130f) / 255f;
 				for(int i = 0; i < distLayerSprites.Length; i++)
 				{
-					distLayerSprites[i].color = new Color(x, y, y, 1f);
+					distLayerSprites[i].color = new Color(red, greenBlue, greenBlue, 1f);
 				}
 			}
 		}
