@@ -24,7 +24,7 @@ namespace Game.Main.View.Scene {
 		
 		int type;
 
-		float tempX;
+		float spawnX;
 
 		public MapEffect(Transform trans, int type)
 		{
@@ -42,14 +42,14 @@ namespace Game.Main.View.Scene {
 
 			// Respawn x is picked within wSize of the camera centre, so new sprites start near the
 			// visible area.
-			tempX = UnityEngine.Random.Range(cameraManager.cameraTrans.position.x - cameraManager.wSize, cameraManager.cameraTrans.position.x + cameraManager.wSize);
+			spawnX = UnityEngine.Random.Range(cameraManager.cameraTrans.position.x - cameraManager.wSize, cameraManager.cameraTrans.position.x + cameraManager.wSize);
 
 			// Types above 1 that land right of x = 23 are not respawned this time: they wait 0.5
 			// seconds and Update calls New again from the waitTime path only if alpha drops below
 			// zero.
 			if( type > 1 )
 			{
-				if( tempX > 23)
+				if( spawnX > 23)
 				{
 					waitTime = 0.5f;
 					return;
@@ -62,7 +62,7 @@ namespace Game.Main.View.Scene {
 				g = NewG1();
 
 				// Type 0 sinks left of x = 23 and rises right of it.
-				if( tempX < 23)
+				if( spawnX < 23)
 				{
 					y = UnityEngine.Random.Range(-0.6f, -0.2f);
 				}else{
@@ -89,7 +89,7 @@ namespace Game.Main.View.Scene {
 			alpha = 0;
 			SetAlpha(alpha);
 			// y is drawn from 0 to twice the camera y, e.g. camera y 5 gives a range of 0 to 10.
-			transform.position = new Vector3(tempX, UnityEngine.Random.Range(0, 2 *cameraManager.cameraTrans.position.y) , 0);
+			transform.position = new Vector3(spawnX, UnityEngine.Random.Range(0, 2 *cameraManager.cameraTrans.position.y) , 0);
 
 		}
 
