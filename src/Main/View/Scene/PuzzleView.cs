@@ -199,16 +199,16 @@ namespace Game.Main.View.Scene
 				val = 0;
 			}
 
-            Transform item = pageConfig.GetChild(val);
+            Transform curPageConfig = pageConfig.GetChild(val);
 
 			// The loading mask stays on until every image on this page reports completion.
-			loadImgNum = item.childCount;
+			loadImgNum = curPageConfig.childCount;
 
             for(int i=0;i< pageItems.Length;i++)
 			{
-				if(i < item.childCount)
+				if(i < curPageConfig.childCount)
 				{
-					Transform origamiItemTrans = item.GetChild(i);
+					Transform origamiItemTrans = curPageConfig.GetChild(i);
 
 					pageItems[i].transform.position = origamiItemTrans.position;
 					pageItems[i].transform.localScale = origamiItemTrans.localScale;
