@@ -533,8 +533,7 @@ namespace Game.Main.View.Scene
             items.Clear();
             for (int i = 0; i < model.itemArchiveData.Count; i++)
             {
-                ItemArchiveData itemData = model.itemArchiveData[i];
-                InitItem(itemData, false, true);
+                InitItem(model.itemArchiveData[i], false, true);
             }
 
             for (int i = 0; i < items.Count; i++)
@@ -1135,8 +1134,7 @@ namespace Game.Main.View.Scene
         {
             for (int i = 0; i < model.itemArchiveData.Count; i++)
             {
-                ItemArchiveData temp = model.itemArchiveData[i];
-                if (temp.index == archiveData.index)
+                if (model.itemArchiveData[i].index == archiveData.index)
                 {
                     model.itemArchiveData[i] = archiveData;
                     if (!isGameInit && !isChange)
@@ -1410,8 +1408,7 @@ namespace Game.Main.View.Scene
         {
             for (int i = 0; i < bonfires.Count; i++)
             {
-                BonfireItem bonfire = bonfires[i];
-                bonfire.SetLightness(val);
+                bonfires[i].SetLightness(val);
             }
         }
 
@@ -1486,8 +1483,7 @@ namespace Game.Main.View.Scene
             {
                 ItemArchiveData itemArchiveData = model.NewItemArchiveData(data, item.itemIndex, item.transform.position.x, item.transform.position.y, item.archiveData.scaleX, item.archiveData.layer, data.skin, data.anim,
                     item.createIndexs, item.childIndexs, item.archiveData.colorR, item.archiveData.colorG, item.archiveData.colorB);
-                BaseItem changeItem = InitItem(itemArchiveData, true);
-                return changeItem;
+                return InitItem(itemArchiveData, true);
             }
         }
 
