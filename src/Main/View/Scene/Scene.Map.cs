@@ -194,8 +194,7 @@ namespace Game.Main.View.Scene
 
 		private void InitEffects()
 		{
-			Transform t = sceneLayer.Find("Effect/1");
-			GameObject firefly0 = t.GetChild(0).gameObject;
+			GameObject firefly0 = sceneLayer.Find("Effect/1").GetChild(0).gameObject;
 			// Wider screens get more fireflies: 14 below 1.5, 17 below 1.8, otherwise 20.
 			if(CameraManager.Instance.whScale < 1.5f)
 			{
@@ -213,13 +212,11 @@ namespace Game.Main.View.Scene
 			// remaining slots.
 			firefly1s[0] = new MapEffect(firefly0.transform, 0);
 			InitEffects(firefly1s, firefly0, 0);
-			Transform t2 = sceneLayer.Find("Effect/2");
-			GameObject firefly02 = t2.GetChild(0).gameObject;
+			GameObject firefly02 = sceneLayer.Find("Effect/2").GetChild(0).gameObject;
 			firefly2s = new MapEffect[5];
 			firefly2s[0] = new MapEffect(firefly02.transform, 1);
 			InitEffects(firefly2s, firefly02, 1);
-			Transform t3 = sceneLayer.Find("Effect/3");
-			GameObject snow0 = t3.GetChild(0).gameObject;
+			GameObject snow0 = sceneLayer.Find("Effect/3").GetChild(0).gameObject;
 			snow1s = new MapEffect[10];
 			snow1s[0] = new MapEffect(snow0.transform, 2);
 			InitEffects(snow1s, snow0, 2);
