@@ -106,8 +106,7 @@ namespace Game.Main.View.Scene
 			btnCatalog = book.Find("BtnCatalog");
 			UIEventSystem.Get(btnCatalog.gameObject).AddEventListener(EventTriggerType.PointerClick, OnBtnCatalogClick);
 
-			Transform btnClose = GetChild("BtnClose");
-			GameObject goBtnClose = btnClose.gameObject;
+			GameObject goBtnClose = GetChild("BtnClose").gameObject;
             btnCloseObj = goBtnClose.AddComponent<BasicScript.Component.ButtonObject>();
 			btnCloseObj.InitParams(MAX_SCALE, MIN_SCALE);
             UIEventSystem.Get(goBtnClose).AddEventListener(EventTriggerType.PointerDown, OnBtnCloseDown);
