@@ -734,7 +734,7 @@ namespace Game.Component.Item
             for (int i = 0; i < this.data.dragEvts.Count; i++)
             {
                 EventData eventData = this.data.dragEvts[i];
-                if (eventData.subType == 1)
+                if (eventData.subType == GameConst.DRAG_EVT_ANIM)
                 {
                     for (int j = 0; j < eventData.param_2.Length; j++)
                     {
@@ -1415,7 +1415,7 @@ namespace Game.Component.Item
         /// </summary>
         public void SetPosition(float x, float y, float z, bool isDrag = false)
         {
-            if (this.archiveData.layer == 2)
+            if (this.archiveData.layer == GameConst.LAYER_DIST)
             {
                 this.transform.position = new Vector3(x, y, ZAxisConst.DIS_LAYER - this.data.zDistance);
             }
@@ -1467,7 +1467,7 @@ namespace Game.Component.Item
                 }
                 else
                 {
-                    if (this.archiveData.layer == 1)
+                    if (this.archiveData.layer == GameConst.LAYER_FORE)
                     {
                         this.transform.position = new Vector3(x, y, ZAxisConst.FOR_LAYER - this.data.zDistance);
                     }
