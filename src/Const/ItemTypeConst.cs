@@ -5,7 +5,7 @@ namespace Game.Const
   {
     public const int ANIMAL = 0;
     /// <summary>
-    /// Only SunMoonItem reads these values, as data.type 2 and 3.
+    /// The sun/moon item's data.type: 2 starts with the sun up, 3 with the moon up.
     /// </summary>
     public const int SUN = 2;
     public const int MOON = 3;
