@@ -887,11 +887,11 @@ namespace Game.Main.Controller
                                 Singleton<AudioManager>.Instance.PlaySound("sound_explode");
                                 // Item type 8 uses explode effect 2, type 9 uses effect 3, and all
                                 // other types use effect 1.
-                                if (newDragObj.data.type == 8)
+                                if (newDragObj.data.type == ItemTypeConst.MIDDLE_ANIM)
                                 {//震动物体 
                                     Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_2", newDragObj.transform.position, 1f);
                                 }
-                                else if (newDragObj.data.type == 9)
+                                else if (newDragObj.data.type == ItemTypeConst.BIG_ANIM)
                                 {
                                     Singleton<EffectManager>.Instance.ShowEffect(PathConst.EFFECT + "efc_explode_3", newDragObj.transform.position, 1f);
                                 }
