@@ -19,7 +19,7 @@ namespace Game.Component.Item
     private Transform moon;
     private Transform target1;
     private Transform target2;
-    private int cliclState;
+    private int clickState;
     private Vector3 newPos = new Vector3();
     private bool isBrighten;
 
